@@ -1,0 +1,12 @@
+namespace AlbumLibrary
+{
+    public enum SortType
+    {
+        TitleAscending,
+        TitleDescending,
+        DateAscending,
+        DateDescending,
+        NumberAscending,
+        NumberDescending
+    }
+}

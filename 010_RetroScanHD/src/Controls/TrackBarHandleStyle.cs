@@ -1,0 +1,8 @@
+namespace RetroScanHD.Controls
+{
+    public enum TrackBarHandleStyle
+    {
+        Gradient,
+        TwoTone
+    }
+}

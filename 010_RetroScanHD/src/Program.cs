@@ -1,0 +1,18 @@
+using System;
+using System.Windows.Forms;
+
+namespace RetroScanHD
+{
+    /// <summary>Main entry class into RetroScan.</summary>
+    internal static class Program
+    {
+        /// <summary>The main entry point for the application.</summary>
+        [STAThread]
+        private static void Main()
+        {
+            Application.EnableVisualStyles();
+            Application.SetCompatibleTextRenderingDefault(false);
+            Application.Run(new MainForm());
+        }
+    }
+}
