@@ -230,7 +230,7 @@ namespace ZipWriter
 
         /// <summary>
         /// Appends the frame.
-        /// If tag is null then no change; else, if tag equals "R8", "S8", "16", "9M" or "S16" then the appropriate counter is incremented.
+        /// If tag is null then no change; else, if the tag's gauge (before its ',', as in "R8,120") is "R8", "S8", "16", "9M" or "S16" then the appropriate counter is incremented.
         /// </summary>
         /// <param name="tag">The tag.</param>
         /// <exception cref="System.InvalidOperationException">Film output stream is not open</exception>
@@ -283,7 +283,7 @@ namespace ZipWriter
                     bitmap.UnlockBits(bitmapData);
 
                     // Increment the counter for the specific movie (tag == null if cleared frames).
-                    switch ((string)tag)
+                    switch (tag == null ? null : ((string)tag).Split(',')[0])
                     {
                         case "R8":
                             this._regular8Frames++;
