@@ -27,7 +27,7 @@ namespace Imaging
     /// LockBits on the whole image, so the bitmap must not already be locked when one of them is
     /// called.
     /// </summary>
-    public static class BitmapExtension
+    public static partial class BitmapExtension
     {
         /// <summary>
         /// Sprockets in scanned images are taken to be between 140 and 160 pixels wide and 180 and 200 pixels high
