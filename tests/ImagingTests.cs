@@ -86,6 +86,13 @@ namespace RetroScan.Tests
                 AssertPixel(bitmap, 0, 5, 100, 100, 100);
                 AssertPixel(bitmap, 39, 5, 150, 150, 150);
             }
+            // SmartSharpen works on the lightness channel, which must be written back.
+            using (var bitmap = Fill(Solid(40, 10, Color.FromArgb(100, 100, 100)), Color.FromArgb(150, 150, 150), 20, 0, 20, 10))
+            {
+                bitmap.SmartSharpen(2.0);
+                Assert.True(bitmap.GetPixel(19, 5).R < 95);
+                Assert.True(bitmap.GetPixel(20, 5).R > 155);
+            }
         }
 
         [Fact]

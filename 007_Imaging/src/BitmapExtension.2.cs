@@ -29,10 +29,12 @@ namespace Imaging
                 using (Image<Bgr, Byte> bgr = new Image<Bgr, Byte>(bitmap_data.Width, bitmap_data.Height, System.Math.Abs(bitmap_data.Stride), bitmap_data.Scan0))
                 {
                     using (Image<Lab, Byte> lab = bgr.Convert<Lab, Byte>())
+                    using (Image<Gray, Byte> lightness = lab[0])
                     {
-                        using (Image<Gray, Byte> blurry = lab[0].SmoothGaussian(5))
+                        using (Image<Gray, Byte> blurry = lightness.SmoothGaussian(5))
                         {
-                            CvInvoke.cvAddWeighted(lab[0].Ptr, sharpness, blurry.Ptr, -(sharpness - 1.0), 0, lab[0].Ptr);
+                            CvInvoke.cvAddWeighted(lightness.Ptr, sharpness, blurry.Ptr, -(sharpness - 1.0), 0, lightness.Ptr);
+                            lab[0] = lightness;
                             using (Image<Bgr, Byte> result = lab.Convert<Bgr, Byte>())
                             {
                                 result.CopyTo(bgr);
