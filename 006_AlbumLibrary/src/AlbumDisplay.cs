@@ -214,6 +214,9 @@ namespace AlbumLibrary
         /// </summary>
         private void UpdateList()
         {
+            // Mono's ListBox calls Refresh while the designer sets FormattingEnabled, before Initialize.
+            if (null == library) { return; }
+
             // Suspend the layout.
             this.SuspendLayout();
 

@@ -344,7 +344,7 @@ namespace RetroScanHD
             this.lbxAlbum.FormattingEnabled = true;
             resources.ApplyResources(this.lbxAlbum, "lbxAlbum");
             this.lbxAlbum.Name = "lbxAlbum";
-            this.lbxAlbum.SortMethod = AlbumLibrary.SortType.AlbumTitle;
+            this.lbxAlbum.SortMethod = AlbumLibrary.SortType.TitleAscending;
             this.lbxAlbum.Click += new System.EventHandler(this.lbxAlbum_Click);
             this.lbxAlbum.MouseDoubleClick += new System.Windows.Forms.MouseEventHandler(this.lbxAlbum_MouseDoubleClick);
             this.lbxAlbum.MouseUp += new System.Windows.Forms.MouseEventHandler(this.lbxAlbum_MouseUp);

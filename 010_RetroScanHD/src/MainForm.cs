@@ -22,6 +22,7 @@ namespace RetroScanHD
     using Imaging;
     using Properties;
     using HostViews;
+    using IOwnerDrawListBoxItem = AlbumLibrary.IOwnerDrawListBoxItem;
 
     /// <summary>
     /// Utility main form for Retro Scan High Definition.
@@ -2327,14 +2328,14 @@ namespace RetroScanHD
 
             switch (this.albumDisplay.SortMethod)
             {
-                case SortType.AlbumTitle:
-                    this.albumDisplay.SortMethod = SortType.AlbumTitleInverted;
+                case SortType.TitleAscending:
+                    this.albumDisplay.SortMethod = SortType.TitleDescending;
                     break;
-                case SortType.AlbumTitleInverted:
-                    this.albumDisplay.SortMethod = SortType.AlbumTitle;
+                case SortType.TitleDescending:
+                    this.albumDisplay.SortMethod = SortType.TitleAscending;
                     break;
                 default:
-                    this.albumDisplay.SortMethod = SortType.AlbumTitle;
+                    this.albumDisplay.SortMethod = SortType.TitleAscending;
                     break;
             }
 
@@ -2358,14 +2359,14 @@ namespace RetroScanHD
 
             switch (this.albumDisplay.SortMethod)
             {
-                case SortType.Time:
-                    this.albumDisplay.SortMethod = SortType.TimeInverted;
+                case SortType.DateAscending:
+                    this.albumDisplay.SortMethod = SortType.DateDescending;
                     break;
-                case SortType.TimeInverted:
-                    this.albumDisplay.SortMethod = SortType.Time;
+                case SortType.DateDescending:
+                    this.albumDisplay.SortMethod = SortType.DateAscending;
                     break;
                 default:
-                    this.albumDisplay.SortMethod = SortType.Time;
+                    this.albumDisplay.SortMethod = SortType.DateAscending;
                     break;
             }
 
@@ -2389,14 +2390,14 @@ namespace RetroScanHD
 
             switch (this.albumDisplay.SortMethod)
             {
-                case SortType.Number:
-                    this.albumDisplay.SortMethod = SortType.NumberInverted;
+                case SortType.NumberAscending:
+                    this.albumDisplay.SortMethod = SortType.NumberDescending;
                     break;
-                case SortType.NumberInverted:
-                    this.albumDisplay.SortMethod = SortType.Number;
+                case SortType.NumberDescending:
+                    this.albumDisplay.SortMethod = SortType.NumberAscending;
                     break;
                 default:
-                    this.albumDisplay.SortMethod = SortType.Number;
+                    this.albumDisplay.SortMethod = SortType.NumberAscending;
                     break;
             }
 

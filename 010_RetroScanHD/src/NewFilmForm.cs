@@ -367,7 +367,7 @@ namespace RetroScanHD
                 film.ThumbnailIndex = 0;
             }
             tbrThumbnail.Minimum = 0;
-            tbrThumbnail.Maximum = filmRepresentation.Count - 1;
+            tbrThumbnail.Maximum = (int)filmRepresentation.Count - 1;
             tbrThumbnail.Value = film.ThumbnailIndex;
 
             pbxThumbnail.Image = GetFrame(film.ThumbnailIndex);
