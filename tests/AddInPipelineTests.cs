@@ -8,17 +8,6 @@ using Ionic.Zip;
 using RetroScanHD;
 using Xunit;
 
-namespace RetroScanHD
-{
-    /// <summary>
-    /// Host.cs (linked from 010) reads its version from the program's Program class; until the tests
-    /// reference RetroScanHD itself, this one stands beside it.
-    /// </summary>
-    internal static class Program
-    {
-    }
-}
-
 namespace RetroScan.Tests
 {
     /// <summary>
