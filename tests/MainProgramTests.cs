@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
@@ -28,18 +29,36 @@ namespace RetroScan.Tests
 
         #region helpers
 
-        /// <summary>Runs the test body on its own UI thread, as the program's Main does.</summary>
+        /// <summary>The one UI thread of the test run (Mono's WinForms posts to the first UI thread it saw).</summary>
+        private static readonly BlockingCollection<Action> UiWork = StartUiThread();
+
+        private static BlockingCollection<Action> StartUiThread()
+        {
+            var work = new BlockingCollection<Action>();
+            var thread = new Thread(() =>
+            {
+                foreach (var action in work.GetConsumingEnumerable())
+                    action();
+            }) { IsBackground = true };
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            return work;
+        }
+
+        /// <summary>Runs the test body on the UI thread, as the program's Main does.</summary>
         private static void OnUi(Action body)
         {
             Exception failure = null;
-            var thread = new Thread(() =>
+            using (var done = new ManualResetEventSlim())
             {
-                try { body(); }
-                catch (Exception e) { failure = e; }
-            });
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-            thread.Join();
+                UiWork.Add(() =>
+                {
+                    try { body(); }
+                    catch (Exception e) { failure = e; }
+                    finally { done.Set(); }
+                });
+                done.Wait();
+            }
             if (failure != null)
                 throw new Exception(failure.Message, failure);
         }
@@ -205,6 +224,92 @@ namespace RetroScan.Tests
             finally
             {
                 Remove(folder);
+            }
+        }
+
+        [Fact]
+        public void NewAlbumFormRefusesABlankOrOverLongTitle()
+        {
+            OnUi(() =>
+            {
+                using (var form = new NewAlbumForm())
+                {
+                    form.Show();
+                    foreach (var bad in new[] { "  ", new string('a', 41), "a.b", " Home" })
+                    {
+                        form.Title = bad;
+                        var message = Answer<MessageForm>("btnOK");
+                        Click(form, "btnOK");
+                        Pump(() => message() != null);
+                        Assert.Equal(DialogResult.None, form.DialogResult);
+                    }
+
+                    form.Title = new string('a', 40);
+                    Click(form, "btnOK");
+                    Assert.Equal(DialogResult.OK, form.DialogResult);
+                }
+            });
+        }
+
+        [Fact]
+        public void AlbumsAreCreatedRenamedDeletedOpenedClosedAndSorted()
+        {
+            string a = "A" + NewTitle(), b = "B" + NewTitle(), renamed = "C" + NewTitle();
+            var other = MakeAlbum(b, 1960, ("One.1960-1-1.2.S2.0.film", new[] { Color.Red, Color.Red }),
+                                           ("Two.1961-1-1.1.S2.0.film", new[] { Color.Blue, Color.Blue }));
+            try
+            {
+                OnUi(() =>
+                {
+                    using (var form = Start())
+                    {
+                        // Create: the "new album" entry at the top opens NewAlbumForm.
+                        WhenShown<NewAlbumForm>(f => { f.Title = a; f.Timeframe = 1980; Click(f, "btnOK"); });
+                        Call(form, "lbxAlbum_MouseUp", List(form), new MouseEventArgs(MouseButtons.Left, 1, 10, 10, 0));
+                        Assert.True(Directory.Exists(Path.Combine(Capture, a + ".1980")));
+                        Assert.True(IndexOf(form, a) > 0);
+
+                        // Sort by title both ways, then by date (1960 before 1980) both ways.
+                        Click(form, "rbSortTitle");
+                        Assert.True(IndexOf(form, b) < IndexOf(form, a));
+                        Click(form, "rbSortTitle");
+                        Assert.True(IndexOf(form, a) < IndexOf(form, b));
+                        Click(form, "rbSortDate");
+                        Assert.True(IndexOf(form, b) < IndexOf(form, a));
+                        Click(form, "rbSortDate");
+                        Assert.True(IndexOf(form, a) < IndexOf(form, b));
+
+                        // Open, sort the films by reel both ways, close.
+                        OpenAlbum(form, b);
+                        Click(form, "rbSortNumber");
+                        Assert.Equal(new[] { "Two", "One" }, List(form).Items.Cast<Film>().Select(f => f.Title));
+                        Click(form, "rbSortNumber");
+                        Assert.Equal(new[] { "One", "Two" }, List(form).Items.Cast<Film>().Select(f => f.Title));
+                        Click(form, "btnCloseAlbum");
+                        Assert.True(IndexOf(form, a) > 0);
+
+                        // Rename and change the year.
+                        WhenShown<NewAlbumForm>(f => { f.Title = renamed; f.Timeframe = 1999; Click(f, "btnOK"); });
+                        Call(form, "lbxAlbum_MouseUp", List(form), At(form, IndexOf(form, a), MouseButtons.Right));
+                        Assert.False(Directory.Exists(Path.Combine(Capture, a + ".1980")));
+                        Assert.True(Directory.Exists(Path.Combine(Capture, renamed + ".1999")));
+                        Assert.True(IndexOf(form, renamed) > 0 && IndexOf(form, a) < 0);
+
+                        // Delete, after a Yes.
+                        WhenShown<NewAlbumForm>(f =>
+                        {
+                            Answer<YesNoForm>("btnYes");
+                            Click(f, "btnDeleteAlbum");
+                        });
+                        Call(form, "lbxAlbum_MouseUp", List(form), At(form, IndexOf(form, renamed), MouseButtons.Right));
+                        Assert.False(Directory.Exists(Path.Combine(Capture, renamed + ".1999")));
+                        Assert.True(IndexOf(form, renamed) < 0);
+                    }
+                });
+            }
+            finally
+            {
+                Remove(other, Path.Combine(Capture, a + ".1980"), Path.Combine(Capture, renamed + ".1999"));
             }
         }
     }

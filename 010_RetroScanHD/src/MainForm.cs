@@ -641,6 +641,7 @@ namespace RetroScanHD
         private void ReturnSafelyToScanMode()
         {
             this.ShowAlbumClose = false;
+            this.AllowVisibleMainSortNumber(); // albums can't be sorted by reel: back to title before the albums show
             string title = this.albumDisplay.ActiveAlbum;
             this.albumDisplay.ActiveAlbum = null;
             this.DisplayFilm(null, 0);
