@@ -312,5 +312,64 @@ namespace RetroScan.Tests
                 Remove(other, Path.Combine(Capture, a + ".1980"), Path.Combine(Capture, renamed + ".1999"));
             }
         }
+
+        [Fact]
+        public void EachSettingIsSavedToAndReadBackFromRetroScanXml()
+        {
+            var keys = new[] { "VideoStandard", "ExportSpeed", "HiDefResolution", "StillImageFormat", "CaptureUncompressed", "GrainReductionLevel" };
+            var before = XElement.Load(RetroScanConfiguration.Location);
+            try
+            {
+                OnUi(() =>
+                {
+                    using (var form = Start())
+                    {
+                        Func<string> warning = null;
+                        WhenShown<SettingsForm>(f =>
+                        {
+                            Assert.Equal("/", Get<ComboBox>(f, "cbxCapture").SelectedItem);
+                            Click(f, "rbPal");
+                            Click(f, "rbOneToOne");
+                            Get<RadioButton>(f, "rb1080p").Checked = true;
+                            Get<ComboBox>(f, "cbxStillFormat").SelectedItem = "PNG";
+                            Get<RadioButton>(f, "rbGrainHeavy").Checked = true;
+                            warning = Answer<MessageForm>("btnOK");
+                            Get<CheckBox>(f, "chkUncompressed").Checked = !RetroScanConfiguration.CaptureUncompressed;
+                            Click(f, "btnOk");
+                        });
+                        Click(form, "btnSetup");
+                        Assert.NotNull(warning());
+                    }
+                });
+
+                var saved = XElement.Load(RetroScanConfiguration.Location);
+                Assert.Equal(new[] { "PAL", "1:1", "1080p", "PNG", "True", "Heavy" },
+                             keys.Select(k => saved.Element(k).Value));
+                Assert.Equal("/", saved.Element("CaptureDrive").Value);
+
+                // And the dialog shows what is saved.
+                OnUi(() =>
+                {
+                    using (var form = Start())
+                    {
+                        WhenShown<SettingsForm>(f =>
+                        {
+                            Assert.True(Get<RadioButton>(f, "rbPal").Checked && Get<RadioButton>(f, "rbOneToOne").Checked &&
+                                        Get<RadioButton>(f, "rb1080p").Checked && Get<RadioButton>(f, "rbGrainHeavy").Checked &&
+                                        Get<CheckBox>(f, "chkUncompressed").Checked);
+                            Assert.Equal("PNG", Get<ComboBox>(f, "cbxStillFormat").Text);
+                            Click(f, "btnCancel");
+                        });
+                        Click(form, "btnSetup");
+                    }
+                });
+            }
+            finally
+            {
+                foreach (var key in keys)
+                    typeof(RetroScanConfiguration).GetProperties().Single(p => p.Name == (key == "HiDefResolution" ? "HighDefinitionResolution" : key))
+                        .SetValue(null, key == "CaptureUncompressed" ? (object)bool.Parse(before.Element(key).Value) : before.Element(key).Value);
+            }
+        }
     }
 }
