@@ -371,5 +371,68 @@ namespace RetroScan.Tests
                         .SetValue(null, key == "CaptureUncompressed" ? (object)bool.Parse(before.Element(key).Value) : before.Element(key).Value);
             }
         }
+
+        [Fact]
+        public void ViewScrubsStepsPlaysBothWaysPlaysTheAlbumAndSnapshotsInTheChosenFormat()
+        {
+            var title = NewTitle();
+            var folder = MakeAlbum(title, 1975, ("Beach.1975-7-4.1.S3.0.film", new[] { Color.Red, Color.Lime, Color.Blue }),
+                                                ("Picnic.1975-8-1.2.S2.0.film", new[] { Color.Yellow, Color.White }));
+            var format = RetroScanConfiguration.StillImageFormat;
+            var snapshots = Path.Combine(Export, title, "Snapshots");
+            try
+            {
+                OnUi(() =>
+                {
+                    using (var form = Start())
+                    {
+                        var trackbar = Get<Control>(form, "trackbar");
+                        dynamic bar = trackbar;
+                        Func<bool> stopped = () => Get<RadioButton>(form, "rbStopPlay").Checked;
+                        OpenAlbum(form, title);
+                        SelectFilm(form, "Beach");
+                        Assert.Equal(2, (int)bar.Maximum);
+                        AssertNear(Color.Red, Shown(form));
+
+                        bar.Value = 2;
+                        AssertNear(Color.Blue, Shown(form));
+                        Click(form, "btnStepBack");
+                        Assert.Equal(1, (int)bar.Value);
+                        AssertNear(Color.Lime, Shown(form));
+                        Click(form, "btnStepForward");
+                        Assert.Equal(2, (int)bar.Value);
+
+                        Click(form, "rbPlayBackwards");
+                        Pump(() => stopped() && bar.Value == 0);
+                        AssertNear(Color.Red, Shown(form));
+                        Click(form, "rbPlayForward");
+                        Pump(() => stopped() && bar.Value == 2);
+                        AssertNear(Color.Blue, Shown(form));
+
+                        // Snapshots of the frame shown, numbered on, in the chosen format.
+                        RetroScanConfiguration.StillImageFormat = "PNG";
+                        Click(form, "btnSnapshot");
+                        Click(form, "btnSnapshot");
+                        foreach (var n in new[] { "00001", "00002" })
+                        {
+                            var bytes = File.ReadAllBytes(Path.Combine(snapshots, "Beach " + n + ".png"));
+                            Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, bytes.Take(4));
+                        }
+
+                        // Play album: at the end of a film the next one plays.
+                        Get<CheckBox>(form, "chkPlayAlbum").Checked = true;
+                        bar.Value = 0;
+                        Click(form, "rbPlayForward");
+                        Pump(() => stopped() && ((Film)List(form).SelectedItem).Title == "Picnic" && bar.Value == 1);
+                        AssertNear(Color.White, Shown(form));
+                    }
+                });
+            }
+            finally
+            {
+                RetroScanConfiguration.StillImageFormat = format;
+                Remove(folder, Path.Combine(Export, title));
+            }
+        }
     }
 }

@@ -1461,7 +1461,7 @@ namespace RetroScanHD
                     break;
             }
 
-            string destFileName = path + "\\" + baseName + " {0:00000}." + extension;
+            string destFileName = Path.Combine(path, baseName + " {0:00000}." + extension);
             string nextFileName =
                 string.Format(
                     CultureInfo.InvariantCulture,
