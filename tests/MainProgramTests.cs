@@ -434,5 +434,55 @@ namespace RetroScan.Tests
                 Remove(folder, Path.Combine(Export, title));
             }
         }
+
+        [Fact]
+        public void FilmIsEditedAndDeleted()
+        {
+            var title = NewTitle();
+            var folder = MakeAlbum(title, 1975, ("Beach.1975-7-4.1.S3.0.film", new[] { Color.Red, Color.Lime, Color.Blue }));
+            try
+            {
+                OnUi(() =>
+                {
+                    using (var form = Start())
+                    {
+                        OpenAlbum(form, title);
+                        WhenShown<NewFilmForm>(f =>
+                        {
+                            Get<TextBox>(f, "tbxTitle").Text = "Sunset";
+                            Get<DateTimePicker>(f, "dtpDate").Value = new DateTime(1976, 5, 6);
+                            Get<NumericUpDown>(f, "nudReel").Value = 7;
+                            Get<TextBox>(f, "tbxDescription").Text = "At the lake";
+                            ((dynamic)Get<Control>(f, "tbrThumbnail")).Value = 2;
+                            Click(f, "btnOK");
+                        });
+                        Call(form, "lbxAlbum_MouseUp", List(form), At(form, IndexOf(form, "Beach"), MouseButtons.Right));
+                        Assert.Equal(new[] { "Sunset.1976-5-6.7.S3.2.film" }, Directory.GetFiles(folder).Select(Path.GetFileName));
+                    }
+
+                    // Read back from the capture drive by a new start: the description and the thumbnail frame.
+                    using (var form = Start())
+                    {
+                        OpenAlbum(form, title);
+                        var film = List(form).Items.Cast<Film>().Single();
+                        Assert.Equal(("Sunset", 7, 2, "At the lake"), (film.Title, film.ReelNumber, film.ThumbnailIndex, film.Description));
+                        AssertNear(Color.Blue, ((Bitmap)film.Thumbnail).GetPixel(60, 45));
+
+                        WhenShown<NewFilmForm>(f =>
+                        {
+                            Answer<YesNoForm>("btnYes");
+                            Click(f, "btnDeleteFilm");
+                        });
+                        Call(form, "lbxAlbum_MouseUp", List(form), At(form, 0, MouseButtons.Right));
+                        Assert.Empty(Directory.GetFiles(folder));
+                        Assert.Empty(List(form).Items);
+                    }
+                });
+            }
+            finally
+            {
+                Remove(folder);
+            }
+        }
     }
 }
