@@ -484,5 +484,73 @@ namespace RetroScan.Tests
                 Remove(folder);
             }
         }
+
+        /// <summary>Presses Go on the export page and waits for the progress form to say Done.</summary>
+        private static void ExportAndWait(MainForm form)
+        {
+            var sawProgress = false;
+            WhenShown<ProgressForm>(p =>
+            {
+                sawProgress = true;
+                Pump(() => p.ButtonText == "Done", 30000);
+                Assert.Equal(p.ProgressValue, ((dynamic)Get<Control>(p, "progressBar")).Maximum);
+                Click(p, "btnCancel");
+            });
+            Click(form, "btnExportGo");
+            Assert.True(sawProgress);
+        }
+
+        [Fact]
+        public void FilmAndAlbumAreExportedAsImageArchiveAndAsMovie()
+        {
+            var title = NewTitle();
+            var folder = MakeAlbum(title, 1975, ("Beach.1975-7-4.1.S3.0.film", new[] { Color.Red, Color.Lime, Color.Blue }),
+                                                ("Picnic.1975-8-1.2.S2.0.film", new[] { Color.Yellow, Color.White }));
+            var exported = Path.Combine(Export, title);
+            var standard = RetroScanConfiguration.VideoStandard;
+            var format = RetroScanConfiguration.StillImageFormat;
+            try
+            {
+                RetroScanConfiguration.VideoStandard = "NTSC";
+                RetroScanConfiguration.StillImageFormat = "JPEG";
+                OnUi(() =>
+                {
+                    using (var form = Start())
+                    {
+                        OpenAlbum(form, title);
+                        SelectFilm(form, "Beach");
+                        Click(form, "btnExport");
+                        Click(form, "rbExportSD");
+
+                        // The album as an image archive: a folder of frames for each film.
+                        Click(form, "rbExportArchive");
+                        Get<CheckBox>(form, "chkExportAlbum").Checked = true;
+                        ExportAndWait(form);
+                        Assert.Equal(new[] { "Beach_00001.jpg", "Beach_00002.jpg", "Beach_00003.jpg" },
+                                     Directory.GetFiles(Path.Combine(exported, "Beach")).Select(Path.GetFileName).OrderBy(n => n));
+                        Assert.Equal(2, Directory.GetFiles(Path.Combine(exported, "Picnic")).Length);
+                        using (var frame = new Bitmap(Path.Combine(exported, "Beach", "Beach_00003.jpg")))
+                        {
+                            Assert.Equal(new Size(720, 480), frame.Size);
+                            AssertNear(Color.Blue, frame.GetPixel(360, 240));
+                        }
+
+                        // The selected film as a movie, through the QuickTime add-in.
+                        Get<CheckBox>(form, "chkExportAlbum").Checked = false;
+                        Click(form, "rbExportMov");
+                        ExportAndWait(form);
+                        var header = File.ReadLines(Path.Combine(exported, "Beach.mov")).First();
+                        Assert.StartsWith("MOV-STANDIN width=720 height=480 bpp=24 fps=17.000 frames=0000000003", header);
+                        Assert.False(File.Exists(Path.Combine(exported, "Picnic.mov")));
+                    }
+                });
+            }
+            finally
+            {
+                RetroScanConfiguration.VideoStandard = standard;
+                RetroScanConfiguration.StillImageFormat = format;
+                Remove(folder, exported);
+            }
+        }
     }
 }
