@@ -316,10 +316,14 @@ namespace RetroScan.Tests
         [Fact]
         public void EachSettingIsSavedToAndReadBackFromRetroScanXml()
         {
-            var keys = new[] { "VideoStandard", "ExportSpeed", "HiDefResolution", "StillImageFormat", "CaptureUncompressed", "GrainReductionLevel" };
+            var keys = new[] { "VideoStandard", "ExportSpeed", "HiDefResolution", "StillImageFormat", "CaptureUncompressed", "GrainReductionLevel",
+                               "HardwareTrigger", "Stabilization", "AutoExposure" };
             var before = XElement.Load(RetroScanConfiguration.Location);
             try
             {
+                // The trigger options show only with a hardware trigger set (the registration, which stays refused, shows its box).
+                RetroScanConfiguration.HardwareTrigger = true;
+                RetroScanConfiguration.AutoExposure = true;
                 OnUi(() =>
                 {
                     using (var form = Start())
@@ -335,6 +339,10 @@ namespace RetroScan.Tests
                             Get<RadioButton>(f, "rbGrainHeavy").Checked = true;
                             warning = Answer<MessageForm>("btnOK");
                             Get<CheckBox>(f, "chkUncompressed").Checked = !RetroScanConfiguration.CaptureUncompressed;
+                            Assert.False(Get<CheckBox>(f, "chkHardwareTrigger").Visible);
+                            Assert.True(Get<CheckBox>(f, "chkAutoExposure").Checked);
+                            Get<CheckBox>(f, "chkStabilization").Checked = true;
+                            Assert.False(Get<CheckBox>(f, "chkAutoExposure").Checked);
                             Click(f, "btnOk");
                         });
                         Click(form, "btnSetup");
@@ -343,7 +351,7 @@ namespace RetroScan.Tests
                 });
 
                 var saved = XElement.Load(RetroScanConfiguration.Location);
-                Assert.Equal(new[] { "PAL", "1:1", "1080p", "PNG", "True", "Heavy" },
+                Assert.Equal(new[] { "PAL", "1:1", "1080p", "PNG", "True", "Heavy", "True", "True", "False" },
                              keys.Select(k => saved.Element(k).Value));
                 Assert.Equal("/", saved.Element("CaptureDrive").Value);
 
@@ -356,7 +364,8 @@ namespace RetroScan.Tests
                         {
                             Assert.True(Get<RadioButton>(f, "rbPal").Checked && Get<RadioButton>(f, "rbOneToOne").Checked &&
                                         Get<RadioButton>(f, "rb1080p").Checked && Get<RadioButton>(f, "rbGrainHeavy").Checked &&
-                                        Get<CheckBox>(f, "chkUncompressed").Checked);
+                                        Get<CheckBox>(f, "chkUncompressed").Checked && Get<CheckBox>(f, "chkStabilization").Checked &&
+                                        !Get<CheckBox>(f, "chkAutoExposure").Checked);
                             Assert.Equal("PNG", Get<ComboBox>(f, "cbxStillFormat").Text);
                             Click(f, "btnCancel");
                         });
@@ -367,8 +376,11 @@ namespace RetroScan.Tests
             finally
             {
                 foreach (var key in keys)
-                    typeof(RetroScanConfiguration).GetProperties().Single(p => p.Name == (key == "HiDefResolution" ? "HighDefinitionResolution" : key))
-                        .SetValue(null, key == "CaptureUncompressed" ? (object)bool.Parse(before.Element(key).Value) : before.Element(key).Value);
+                {
+                    var property = typeof(RetroScanConfiguration).GetProperty(key == "HiDefResolution" ? "HighDefinitionResolution" : key);
+                    var value = before.Element(key).Value;
+                    property.SetValue(null, property.PropertyType == typeof(bool) ? (object)bool.Parse(value) : value);
+                }
             }
         }
 
