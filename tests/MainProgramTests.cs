@@ -20,7 +20,8 @@ namespace RetroScan.Tests
     /// <summary>
     /// The main program's jobs, driven in code through its own forms (under Xvfb). Albums are made in the
     /// capture folder of the drive "/" (the capture drive of the shipped RetroScan.xml) with unique titles,
-    /// and removed afterwards.
+    /// and removed afterwards. Other UI tests use its helpers: Mono's Windows Forms posts to the first UI thread it saw,
+    /// so every form of the test run lives on the one thread of OnUi.
     /// </summary>
     public class MainProgramTests
     {
@@ -46,7 +47,7 @@ namespace RetroScan.Tests
         }
 
         /// <summary>Runs the test body on the UI thread, as the program's Main does.</summary>
-        private static void OnUi(Action body)
+        internal static void OnUi(Action body)
         {
             Exception failure = null;
             using (var done = new ManualResetEventSlim())
@@ -63,18 +64,18 @@ namespace RetroScan.Tests
                 throw new Exception(failure.Message, failure);
         }
 
-        private static T Get<T>(object owner, string name)
+        internal static T Get<T>(object owner, string name)
         {
             return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
         }
 
-        private static void Call(object owner, string name, params object[] args)
+        internal static void Call(object owner, string name, params object[] args)
         {
             owner.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(owner, args);
         }
 
         /// <summary>Lets the message loop run until the condition holds.</summary>
-        private static void Pump(Func<bool> until, int milliseconds = 10000)
+        internal static void Pump(Func<bool> until, int milliseconds = 10000)
         {
             var end = DateTime.Now.AddMilliseconds(milliseconds);
             while (!until())
@@ -86,7 +87,7 @@ namespace RetroScan.Tests
         }
 
         /// <summary>Acts on the next form of this type once it shows (a modal dialog, say).</summary>
-        private static void WhenShown<TForm>(Action<TForm> act) where TForm : Form
+        internal static void WhenShown<TForm>(Action<TForm> act) where TForm : Form
         {
             var timer = new System.Windows.Forms.Timer { Interval = 50 };
             timer.Tick += (s, e) =>
@@ -101,14 +102,14 @@ namespace RetroScan.Tests
             timer.Start();
         }
 
-        private static void Click(object form, string button)
+        internal static void Click(object form, string button)
         {
             var control = Get<Control>(form, button);
             control.GetType().GetMethod("PerformClick", Type.EmptyTypes).Invoke(control, null);
         }
 
         /// <summary>Answers a message box or a Yes/No question, and returns its text.</summary>
-        private static Func<string> Answer<TForm>(string button) where TForm : Form
+        internal static Func<string> Answer<TForm>(string button) where TForm : Form
         {
             string text = null;
             WhenShown<TForm>(f =>
@@ -119,13 +120,13 @@ namespace RetroScan.Tests
             return () => text;
         }
 
-        private static string NewTitle()
+        internal static string NewTitle()
         {
             return "T" + Guid.NewGuid().ToString("N").Substring(0, 8);
         }
 
         /// <summary>Makes an album folder with .film files named as the program names them.</summary>
-        private static string MakeAlbum(string title, int year, params (string name, Color[] frames)[] films)
+        internal static string MakeAlbum(string title, int year, params (string name, Color[] frames)[] films)
         {
             var folder = Path.Combine(Capture, title + "." + year);
             Directory.CreateDirectory(folder);
@@ -134,14 +135,14 @@ namespace RetroScan.Tests
             return folder;
         }
 
-        private static void Remove(params string[] folders)
+        internal static void Remove(params string[] folders)
         {
             foreach (var folder in folders.Where(Directory.Exists))
                 Directory.Delete(folder, true);
         }
 
         /// <summary>Starts the main window as Program.Main does, declining the registration it asks for.</summary>
-        private static MainForm Start()
+        internal static MainForm Start()
         {
             RetroScanConfiguration.CaptureDrive = "/";
             RetroScanConfiguration.ExportDrive = "/";
@@ -152,12 +153,12 @@ namespace RetroScan.Tests
             return form;
         }
 
-        private static AlbumDisplay List(MainForm form)
+        internal static AlbumDisplay List(MainForm form)
         {
             return Get<AlbumDisplay>(form, "lbxAlbum");
         }
 
-        private static int IndexOf(MainForm form, string title)
+        internal static int IndexOf(MainForm form, string title)
         {
             var items = List(form).Items.Cast<IOwnerDrawListBoxItem>().ToList();
             return items.FindIndex(i => i.Title == title);
@@ -169,7 +170,7 @@ namespace RetroScan.Tests
             return new MouseEventArgs(button, clicks, r.X + r.Width / 2, r.Y + r.Height / 2, 0);
         }
 
-        private static void OpenAlbum(MainForm form, string title)
+        internal static void OpenAlbum(MainForm form, string title)
         {
             Call(form, "lbxAlbum_MouseDoubleClick", List(form), At(form, IndexOf(form, title), MouseButtons.Left, 2));
         }
@@ -181,7 +182,7 @@ namespace RetroScan.Tests
         }
 
         /// <summary>The colour in the middle of what the image control shows.</summary>
-        private static Color Shown(MainForm form)
+        internal static Color Shown(MainForm form)
         {
             var control = Get<ScalableImageControl>(form, "scalableImageControl");
             var bitmap = (WriteableBitmap)Get<System.Windows.Controls.Image>(control, "img").Source;
