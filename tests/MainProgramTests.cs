@@ -376,11 +376,12 @@ namespace RetroScan.Tests
             }
             finally
             {
-                foreach (var key in keys)
+                // Back to the settings before the test (the start also sets some, such as the gamma under auto exposure).
+                foreach (var element in before.Elements())
                 {
-                    var property = typeof(RetroScanConfiguration).GetProperty(key == "HiDefResolution" ? "HighDefinitionResolution" : key);
-                    var value = before.Element(key).Value;
-                    property.SetValue(null, property.PropertyType == typeof(bool) ? (object)bool.Parse(value) : value);
+                    var property = typeof(RetroScanConfiguration).GetProperty(element.Name.LocalName == "HiDefResolution" ? "HighDefinitionResolution" : element.Name.LocalName);
+                    if (property != null && property.CanWrite)
+                        property.SetValue(null, Convert.ChangeType(element.Value, property.PropertyType, System.Globalization.CultureInfo.InvariantCulture));
                 }
             }
         }
