@@ -98,49 +98,52 @@ namespace RetroScan.Tests
         [Fact]
         public void MemoryAddsUpdatesAndTheDisplaySortsAlbumsAndFilms()
         {
-            using (var library = new AlbumLibraryMemory())
-            using (var display = new AlbumDisplay())
+            MainProgramTests.OnUi(() =>
             {
-                library.AddAlbum(new Album { Title = "Birthdays", Timeframe = "1980", FolderName = "Birthdays.1980" });
-                library.AddAlbum(new Album { Title = "Autumn", Timeframe = "1990", FolderName = "Autumn.1990" });
-                library.AddAlbum(new Album { Title = "Cars", Timeframe = "1970", FolderName = "Cars.1970" });
-                Assert.Throws<InvalidOperationException>(() => library.AddAlbum(new Album { Title = "Cars", Timeframe = "1971" }));
-                Assert.Throws<InvalidOperationException>(() => library.AddAlbum(new Album { Title = "Cars.2", Timeframe = "1971" }));
+                using (var library = new AlbumLibraryMemory())
+                using (var display = new AlbumDisplay())
+                {
+                    library.AddAlbum(new Album { Title = "Birthdays", Timeframe = "1980", FolderName = "Birthdays.1980" });
+                    library.AddAlbum(new Album { Title = "Autumn", Timeframe = "1990", FolderName = "Autumn.1990" });
+                    library.AddAlbum(new Album { Title = "Cars", Timeframe = "1970", FolderName = "Cars.1970" });
+                    Assert.Throws<InvalidOperationException>(() => library.AddAlbum(new Album { Title = "Cars", Timeframe = "1971" }));
+                    Assert.Throws<InvalidOperationException>(() => library.AddAlbum(new Album { Title = "Cars.2", Timeframe = "1971" }));
 
-                library.AddFilm("Cars", NewFilm("Race", "1970-5-1", 2));
-                library.AddFilm("Cars", NewFilm("Show", "1970-3-1", 1));
-                library.AddFilm("Cars", NewFilm("Garage", "1970-9-1", 3));
-                Assert.Throws<InvalidOperationException>(() => library.AddFilm("Cars", NewFilm("Race", "1970-5-1", 4)));
-                Assert.Throws<InvalidOperationException>(() => library.AddFilm("Cars", NewFilm("Old", "1877-5-1", 4)));
+                    library.AddFilm("Cars", NewFilm("Race", "1970-5-1", 2));
+                    library.AddFilm("Cars", NewFilm("Show", "1970-3-1", 1));
+                    library.AddFilm("Cars", NewFilm("Garage", "1970-9-1", 3));
+                    Assert.Throws<InvalidOperationException>(() => library.AddFilm("Cars", NewFilm("Race", "1970-5-1", 4)));
+                    Assert.Throws<InvalidOperationException>(() => library.AddFilm("Cars", NewFilm("Old", "1877-5-1", 4)));
 
-                library.UpdateAlbum("Cars", new Album { Title = "Motors", Timeframe = "1971", FolderName = "Motors.1971" });
-                Assert.False(library.HasAlbum("Cars"));
-                Assert.Equal(Path.Combine("Motors.1971", "Race.film"), library.GetFilms("Motors").First(f => f.Title == "Race").FileName);
-                Assert.Throws<InvalidOperationException>(() => library.UpdateAlbum("Motors", new Album { Title = "Motors", Timeframe = "3001" }));
+                    library.UpdateAlbum("Cars", new Album { Title = "Motors", Timeframe = "1971", FolderName = "Motors.1971" });
+                    Assert.False(library.HasAlbum("Cars"));
+                    Assert.Equal(Path.Combine("Motors.1971", "Race.film"), library.GetFilms("Motors").First(f => f.Title == "Race").FileName);
+                    Assert.Throws<InvalidOperationException>(() => library.UpdateAlbum("Motors", new Album { Title = "Motors", Timeframe = "3001" }));
 
-                library.UpdateFilm("Motors", "Show", NewFilm("Parade", "1970-3-1", 1));
-                Assert.True(library.HasFilm("Motors", "Parade"));
-                library.RemoveFilm("Motors", "Race");
-                Assert.False(library.HasFilm("Motors", "Race"));
-                library.AddFilm("Motors", NewFilm("Race", "1970-5-1", 2));
+                    library.UpdateFilm("Motors", "Show", NewFilm("Parade", "1970-3-1", 1));
+                    Assert.True(library.HasFilm("Motors", "Parade"));
+                    library.RemoveFilm("Motors", "Race");
+                    Assert.False(library.HasFilm("Motors", "Race"));
+                    library.AddFilm("Motors", NewFilm("Race", "1970-5-1", 2));
 
-                display.Initialize(library);
-                display.SortMethod = SortType.TitleDescending;
-                display.Refresh();
-                Func<string[]> titles = () => display.Items.Cast<IOwnerDrawListBoxItem>().Select(i => i.Title).ToArray();
-                Assert.Equal(new[] { "", "Motors", "Birthdays", "Autumn" }, titles());
-                display.SortMethod = SortType.DateAscending;
-                Assert.Equal(new[] { "", "Motors", "Birthdays", "Autumn" }, titles());
-                display.SortMethod = SortType.TitleAscending;
-                Assert.Equal(new[] { "", "Autumn", "Birthdays", "Motors" }, titles());
+                    display.Initialize(library);
+                    display.SortMethod = SortType.TitleDescending;
+                    display.Refresh();
+                    Func<string[]> titles = () => display.Items.Cast<IOwnerDrawListBoxItem>().Select(i => i.Title).ToArray();
+                    Assert.Equal(new[] { "", "Motors", "Birthdays", "Autumn" }, titles());
+                    display.SortMethod = SortType.DateAscending;
+                    Assert.Equal(new[] { "", "Motors", "Birthdays", "Autumn" }, titles());
+                    display.SortMethod = SortType.TitleAscending;
+                    Assert.Equal(new[] { "", "Autumn", "Birthdays", "Motors" }, titles());
 
-                display.ActiveAlbum = "Motors";
-                Assert.Equal(new[] { "Garage", "Parade", "Race" }, titles());
-                display.SortMethod = SortType.NumberDescending;
-                Assert.Equal(new[] { "Garage", "Race", "Parade" }, titles());
-                display.SortMethod = SortType.DateAscending;
-                Assert.Equal(new[] { "Parade", "Race", "Garage" }, titles());
-            }
+                    display.ActiveAlbum = "Motors";
+                    Assert.Equal(new[] { "Garage", "Parade", "Race" }, titles());
+                    display.SortMethod = SortType.NumberDescending;
+                    Assert.Equal(new[] { "Garage", "Race", "Parade" }, titles());
+                    display.SortMethod = SortType.DateAscending;
+                    Assert.Equal(new[] { "Parade", "Race", "Garage" }, titles());
+                }
+            });
         }
     }
 }

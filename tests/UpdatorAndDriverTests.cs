@@ -58,34 +58,37 @@ namespace RetroScan.Tests
         {
             var firmware = Path.Combine(NewFolder(), "camera.fw");
             File.WriteAllBytes(firmware, new byte[5000]);
-            using (var window = new UpdatorGUI3.UpdatorWindow())
+            MainProgramTests.OnUi(() =>
             {
-                T Find<T>(string name) where T : Control => (T)window.Controls.Find(name, true).Single();
-                var update = Find<Button>("updateButton");
-                var messages = Find<ListBox>("messageListBox");
-                window.Show();
-
-                string RunUpdate(string path)
+                using (var window = new UpdatorGUI3.UpdatorWindow())
                 {
-                    Find<TextBox>("firmwareTextBox").Text = path;
-                    update.PerformClick();
-                    Assert.False(update.Enabled);
-                    var until = DateTime.Now.AddSeconds(30);
-                    while (!update.Enabled && DateTime.Now < until) Application.DoEvents();
-                    return string.Join("\n", messages.Items.Cast<string>());
+                    T Find<T>(string name) where T : Control => (T)window.Controls.Find(name, true).Single();
+                    var update = Find<Button>("updateButton");
+                    var messages = Find<ListBox>("messageListBox");
+                    window.Show();
+
+                    string RunUpdate(string path)
+                    {
+                        Find<TextBox>("firmwareTextBox").Text = path;
+                        update.PerformClick();
+                        Assert.False(update.Enabled);
+                        var until = DateTime.Now.AddSeconds(30);
+                        while (!update.Enabled && DateTime.Now < until) Application.DoEvents();
+                        return string.Join("\n", messages.Items.Cast<string>());
+                    }
+
+                    var shown = RunUpdate(firmware);
+                    Assert.Contains("Reading firmware " + firmware + " (5000 bytes)", shown);
+                    Assert.EndsWith("Update was successful.", shown);
+                    Assert.Equal(100, Find<ProgressBar>("globalProgressBar").Value);
+                    Assert.Equal(100, Find<ProgressBar>("currentProgressBar").Value);
+                    Assert.Equal("Update was successful.", Find<Label>("actionLabel").Text);
+
+                    shown = RunUpdate(firmware + ".missing");
+                    Assert.Equal("Cannot open firmware file " + firmware + ".missing\nUpdate was unsuccessful.", shown);
+                    window.Close();
                 }
-
-                var shown = RunUpdate(firmware);
-                Assert.Contains("Reading firmware " + firmware + " (5000 bytes)", shown);
-                Assert.EndsWith("Update was successful.", shown);
-                Assert.Equal(100, Find<ProgressBar>("globalProgressBar").Value);
-                Assert.Equal(100, Find<ProgressBar>("currentProgressBar").Value);
-                Assert.Equal("Update was successful.", Find<Label>("actionLabel").Text);
-
-                shown = RunUpdate(firmware + ".missing");
-                Assert.Equal("Cannot open firmware file " + firmware + ".missing\nUpdate was unsuccessful.", shown);
-                window.Close();
-            }
+            });
         }
 
         [Fact]
