@@ -1,0 +1,276 @@
+// Stand-in for the camera SDK's (FlyCapture2Managed) bus manager and camera; the camera is a
+// device. The one camera is the folder named by the environment variable FLYCAPTURE_FRAMES: its
+// images, in name order and over again from the first, are the camera's frames, each 1296x964
+// 24-bit BGR. With no variable, no folder or no image in it there is no camera; a folder that
+// goes away while connected is a lost camera. A frame is served per software trigger (register
+// 0x62C) to RetrieveBuffer, or, after StartCapture(callback), one per image event.
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Linq;
+using System.Threading;
+
+namespace FlyCapture2Managed
+{
+    public class ManagedBusManager : IDisposable
+    {
+        private static readonly string[] Extensions = {".png", ".bmp", ".jpg", ".jpeg", ".tif", ".tiff", ".gif"};
+
+        public uint GetNumOfCameras()
+        {
+            return FrameFiles(Environment.GetEnvironmentVariable("FLYCAPTURE_FRAMES")).Length > 0 ? 1u : 0u;
+        }
+
+        public ManagedPGRGuid GetCameraFromIndex(uint index)
+        {
+            if (index >= GetNumOfCameras())
+            {
+                throw new FC2Exception(ErrorType.NotFound, "No camera at index " + index);
+            }
+            return new ManagedPGRGuid {Folder = Environment.GetEnvironmentVariable("FLYCAPTURE_FRAMES")};
+        }
+
+        internal static string[] FrameFiles(string folder)
+        {
+            if (string.IsNullOrEmpty(folder) || !Directory.Exists(folder))
+            {
+                return new string[0];
+            }
+            return Directory.GetFiles(folder)
+                .Where(f => Extensions.Contains(Path.GetExtension(f).ToLowerInvariant()))
+                .OrderBy(f => Path.GetFileName(f), StringComparer.Ordinal).ToArray();
+        }
+
+        public void Dispose()
+        {
+        }
+    }
+
+    public class ManagedCamera : IDisposable
+    {
+        private const int Width = 1296;
+        private const int Height = 964;
+        private const uint SoftwareTriggerRegister = 0x62C;
+        /// <summary>Time between image events, as a projector gate triggering the camera.</summary>
+        private const int EventIntervalMs = 100;
+
+        private readonly Dictionary<uint, uint> _registers = new Dictionary<uint, uint>();
+        private readonly Dictionary<PropertyType, CameraProperty> _properties = new Dictionary<PropertyType, CameraProperty>();
+        private readonly object _lock = new object();
+        private string _folder;
+        private string[] _files;
+        private int _next;
+        private uint _frameCounter;
+        private int _triggers;
+        private TriggerMode _triggerMode = new TriggerMode();
+        private EmbeddedImageInfo _embedded = new EmbeddedImageInfo();
+        private Thread _events;
+        private volatile bool _capturing;
+
+        public void Connect(ManagedPGRGuid guid)
+        {
+            _files = ManagedBusManager.FrameFiles(guid.Folder);
+            if (_files.Length == 0)
+            {
+                throw new FC2Exception(ErrorType.NotFound, "Camera not found");
+            }
+            _folder = guid.Folder;
+            _next = 0;
+        }
+
+        public void Disconnect()
+        {
+            StopCapture();
+            _folder = null;
+        }
+
+        public bool IsConnected()
+        {
+            return _folder != null && Directory.Exists(_folder);
+        }
+
+        public TriggerMode GetTriggerMode()
+        {
+            return new TriggerMode {onOff = _triggerMode.onOff, mode = _triggerMode.mode, parameter = _triggerMode.parameter, source = _triggerMode.source};
+        }
+
+        public void SetTriggerMode(TriggerMode mode)
+        {
+            _triggerMode = mode;
+        }
+
+        public Format7PacketInfo ValidateFormat7Settings(Format7ImageSettings settings, ref bool valid)
+        {
+            valid = settings.offsetX + settings.width <= Width && settings.offsetY + settings.height <= Height;
+            return new Format7PacketInfo {recommendedBytesPerPacket = Width*3};
+        }
+
+        public void SetFormat7Configuration(Format7ImageSettings settings, uint packetSize)
+        {
+        }
+
+        public void SetProperty(CameraProperty property)
+        {
+            _properties[property.type] = property;
+        }
+
+        public EmbeddedImageInfo GetEmbeddedImageInfo()
+        {
+            return _embedded;
+        }
+
+        public void SetEmbeddedImageInfo(EmbeddedImageInfo info)
+        {
+            _embedded = info;
+        }
+
+        public uint ReadRegister(uint address)
+        {
+            ThrowIfLost();
+            uint value;
+            lock (_lock)
+            {
+                return _registers.TryGetValue(address, out value) ? value : 0;
+            }
+        }
+
+        /// <summary>Bit 31 written to 0x62C fires a software trigger; the bit reads back clear (ready).</summary>
+        public void WriteRegister(uint address, uint value)
+        {
+            ThrowIfLost();
+            lock (_lock)
+            {
+                if (address == SoftwareTriggerRegister && (value >> 31) != 0)
+                {
+                    _triggers++;
+                    value &= 0x7FFFFFFF;
+                }
+                _registers[address] = value;
+            }
+        }
+
+        public void StartCapture()
+        {
+            ThrowIfLost();
+            _capturing = true;
+        }
+
+        public void StartCapture(ImageEventDelegate callback)
+        {
+            StartCapture();
+            _events = new Thread(() =>
+            {
+                using (var image = new ManagedImage())
+                {
+                    while (_capturing && IsConnected())
+                    {
+                        Thread.Sleep(EventIntervalMs);
+                        if (!_capturing)
+                        {
+                            break;
+                        }
+                        try
+                        {
+                            NextFrame(image);
+                        }
+                        catch (FC2Exception)
+                        {
+                            break;
+                        }
+                        callback(image);
+                    }
+                }
+            }) {IsBackground = true};
+            _events.Start();
+        }
+
+        public void StopCapture()
+        {
+            _capturing = false;
+            var events = _events;
+            _events = null;
+            if (events != null && events != Thread.CurrentThread)
+            {
+                events.Join();
+            }
+        }
+
+        /// <summary>In software trigger mode (source 7) a frame needs a trigger fired first.</summary>
+        public void RetrieveBuffer(ManagedImage image)
+        {
+            ThrowIfLost();
+            if (!_capturing)
+            {
+                throw new FC2Exception(ErrorType.Failed, "Capture not started");
+            }
+            lock (_lock)
+            {
+                if (_triggerMode.onOff && _triggerMode.source == 7)
+                {
+                    if (_triggers == 0)
+                    {
+                        throw new FC2Exception(ErrorType.Timeout, "No trigger");
+                    }
+                    _triggers--;
+                }
+            }
+            NextFrame(image);
+        }
+
+        /// <summary>Puts the next file of the folder into the image as 1296x964 24-bit BGR.</summary>
+        private unsafe void NextFrame(ManagedImage image)
+        {
+            var file = _files[_next];
+            _next = (_next + 1)%_files.Length;
+            using (var frame = new Bitmap(Width, Height, System.Drawing.Imaging.PixelFormat.Format24bppRgb))
+            {
+                try
+                {
+                    using (var source = new Bitmap(file))
+                    using (var graphics = Graphics.FromImage(frame))
+                    {
+                        graphics.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.NearestNeighbor;
+                        graphics.PixelOffsetMode = System.Drawing.Drawing2D.PixelOffsetMode.Half;
+                        graphics.DrawImage(source, new Rectangle(0, 0, Width, Height));
+                    }
+                }
+                catch (Exception e) when (!(e is FC2Exception))
+                {
+                    ThrowIfLost();
+                    throw new FC2Exception(ErrorType.ImageConsistencyError, "Frame could not be read: " + file);
+                }
+                var bits = frame.LockBits(new Rectangle(0, 0, Width, Height), ImageLockMode.ReadOnly,
+                    System.Drawing.Imaging.PixelFormat.Format24bppRgb);
+                try
+                {
+                    image.SetPixels(Width, Height, (uint) bits.Stride, PixelFormat.PixelFormatRaw8, (byte*) bits.Scan0);
+                }
+                finally
+                {
+                    frame.UnlockBits(bits);
+                }
+            }
+            image.imageMetadata = new ImageMetadata {embeddedFrameCounter = _embedded.frameCounter.onOff ? _frameCounter : 0};
+            _frameCounter++;
+        }
+
+        private void ThrowIfLost()
+        {
+            if (_folder == null)
+            {
+                throw new FC2Exception(ErrorType.NotConnected, "Camera not connected");
+            }
+            if (!Directory.Exists(_folder))
+            {
+                throw new FC2Exception(ErrorType.DisconnectedCamera, "Camera was disconnected");
+            }
+        }
+
+        public void Dispose()
+        {
+            StopCapture();
+        }
+    }
+}
