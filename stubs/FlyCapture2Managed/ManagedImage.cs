@@ -1,5 +1,6 @@
-// Stand-in for the camera SDK's (FlyCapture2Managed) ManagedImage: a 24-bit BGR pixel buffer with a
-// Bitmap over the same memory. Convert copies the pixels; it does no colour processing of its own.
+// Stand-in for the camera SDK's (FlyCapture2Managed) ManagedImage: a 24-bit BGR pixel buffer and a
+// Bitmap showing the same pixels (copied in when the pixels change: Mono's System.Drawing can't
+// hold a 24-bit bitmap over outside memory). Convert copies the pixels; it does no colour processing.
 using System;
 using System.Drawing;
 using System.Runtime.InteropServices;
@@ -10,6 +11,7 @@ namespace FlyCapture2Managed
     {
         private IntPtr _buffer;
         private Bitmap _bitmap;
+        private bool _bitmapStale;
 
         public ManagedImage()
         {
@@ -34,15 +36,32 @@ namespace FlyCapture2Managed
             get { return (byte*) _buffer; }
         }
 
-        /// <summary>The same pixels as <see cref="data"/>, as a 24-bit bitmap kept until the size changes.</summary>
+        /// <summary>
+        /// The pixels of <see cref="data"/> as a 24-bit bitmap, one object until the size changes;
+        /// drawing on it leaves <see cref="data"/> as it is.
+        /// </summary>
         public Bitmap bitmap
         {
             get
             {
-                if (_bitmap == null && _buffer != IntPtr.Zero)
+                if (_buffer == IntPtr.Zero)
                 {
-                    _bitmap = new Bitmap((int) cols, (int) rows, (int) stride,
-                        System.Drawing.Imaging.PixelFormat.Format24bppRgb, _buffer);
+                    return null;
+                }
+                if (_bitmap == null)
+                {
+                    _bitmap = new Bitmap((int) cols, (int) rows, System.Drawing.Imaging.PixelFormat.Format24bppRgb);
+                }
+                if (_bitmapStale)
+                {
+                    var bits = _bitmap.LockBits(new Rectangle(0, 0, (int) cols, (int) rows),
+                        System.Drawing.Imaging.ImageLockMode.WriteOnly, System.Drawing.Imaging.PixelFormat.Format24bppRgb);
+                    for (var row = 0; row < rows; row++)
+                    {
+                        Buffer.MemoryCopy(data + row*stride, (byte*) bits.Scan0 + row*bits.Stride, bits.Stride, cols*3);
+                    }
+                    _bitmap.UnlockBits(bits);
+                    _bitmapStale = false;
                 }
                 return _bitmap;
             }
@@ -68,6 +87,7 @@ namespace FlyCapture2Managed
             }
             pixelFormat = format;
             Buffer.MemoryCopy(source, (void*) _buffer, rowBytes*height, rowBytes*height);
+            _bitmapStale = true;
         }
 
         private void Release()
