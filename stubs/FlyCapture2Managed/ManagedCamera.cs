@@ -1,9 +1,10 @@
 // Stand-in for the camera SDK's (FlyCapture2Managed) bus manager and camera; the camera is a
-// device. The one camera is the folder named by the environment variable FLYCAPTURE_FRAMES: its
-// images, in name order and over again from the first, are the camera's frames, each 1296x964
+// device. A camera is a folder named by the environment variable FLYCAPTURE_FRAMES (several folders,
+// separated by the path separator, are several cameras): its images, in name order and over again from the first, are the camera's frames, each 1296x964
 // 24-bit BGR. With no variable, no folder or no image in it there is no camera; a folder that
 // goes away while connected is a lost camera. A frame is served per software trigger (register
-// 0x62C) to RetrieveBuffer, or, after StartCapture(callback), one per image event.
+// 0x62C) to RetrieveBuffer, or, after StartCapture(callback), one per image event. The camera's data
+// flash is the file .dataflash in its folder.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -18,18 +19,26 @@ namespace FlyCapture2Managed
     {
         private static readonly string[] Extensions = {".png", ".bmp", ".jpg", ".jpeg", ".tif", ".tiff", ".gif"};
 
+        /// <summary>FLYCAPTURE_FRAMES may name several folders, separated by the path separator: one camera each.</summary>
+        private static string[] Folders()
+        {
+            var value = Environment.GetEnvironmentVariable("FLYCAPTURE_FRAMES") ?? string.Empty;
+            return value.Split(Path.PathSeparator).Where(f => FrameFiles(f).Length > 0).ToArray();
+        }
+
         public uint GetNumOfCameras()
         {
-            return FrameFiles(Environment.GetEnvironmentVariable("FLYCAPTURE_FRAMES")).Length > 0 ? 1u : 0u;
+            return (uint) Folders().Length;
         }
 
         public ManagedPGRGuid GetCameraFromIndex(uint index)
         {
-            if (index >= GetNumOfCameras())
+            var folders = Folders();
+            if (index >= folders.Length)
             {
                 throw new FC2Exception(ErrorType.NotFound, "No camera at index " + index);
             }
-            return new ManagedPGRGuid {Folder = Environment.GetEnvironmentVariable("FLYCAPTURE_FRAMES")};
+            return new ManagedPGRGuid {Folder = folders[index]};
         }
 
         internal static string[] FrameFiles(string folder)
@@ -53,6 +62,8 @@ namespace FlyCapture2Managed
         private const int Width = 1296;
         private const int Height = 964;
         private const uint SoftwareTriggerRegister = 0x62C;
+        /// <summary>Data flash: register 0x1240 reads bit 31 (present) and its size in bytes; 0x1244 reads its offset.</summary>
+        private const uint DataFlashCtrl = 0x1240, DataFlashData = 0x1244, DataFlashBase = 0x100000, DataFlashSize = 0x40000;
         /// <summary>Time between image events, as a projector gate triggering the camera.</summary>
         private const int EventIntervalMs = 100;
 
@@ -116,6 +127,65 @@ namespace FlyCapture2Managed
             _properties[property.type] = property;
         }
 
+        /// <summary>The property as last set; unset, the camera's default (shutter 16.66 ms, white balance 550/810).</summary>
+        public CameraProperty GetProperty(PropertyType type)
+        {
+            CameraProperty p;
+            if (_properties.TryGetValue(type, out p))
+            {
+                return p;
+            }
+            return new CameraProperty(type) {absControl = true, onOff = true, absValue = type == PropertyType.Shutter ? 16.66f : 0,
+                valueA = type == PropertyType.WhiteBalance ? 550u : 0, valueB = type == PropertyType.WhiteBalance ? 810u : 0};
+        }
+
+        public CameraPropertyInfo GetPropertyInfo(PropertyType type)
+        {
+            return new CameraPropertyInfo(type) {present = true, absValSupported = true, absMin = type == PropertyType.Shutter ? 0.05f : 0,
+                absMax = type == PropertyType.Shutter ? 200f : 1023, min = 0, max = 1023};
+        }
+
+        /// <summary>A colour camera; its serial number is taken from its folder's name.</summary>
+        public CameraInfo GetCameraInfo()
+        {
+            ThrowIfLost();
+            return new CameraInfo {serialNumber = (uint) (Path.GetFileName(_folder.TrimEnd('/')).GetHashCode() & 0x7FFFFFFF),
+                modelName = "Stand-in camera", vendorName = "Stand-in", isColorCamera = true};
+        }
+
+        /// <summary>Register blocks; those in the data flash (from DataFlashBase) are kept in the file .dataflash of the camera's folder.</summary>
+        public void ReadRegisterBlock(ushort addressHigh, uint addressLow, uint[] buffer)
+        {
+            ThrowIfLost();
+            var flash = File.Exists(FlashFile) ? File.ReadAllBytes(FlashFile) : new byte[0];
+            for (var i = 0; i < buffer.Length; i++)
+            {
+                var at = (long) (addressLow - DataFlashBase) + 4*i;
+                buffer[i] = at >= 0 && at + 4 <= flash.Length ? BitConverter.ToUInt32(flash, (int) at) : ReadRegister(addressLow + (uint) (4*i));
+            }
+        }
+
+        public void WriteRegisterBlock(ushort addressHigh, uint addressLow, uint[] buffer)
+        {
+            ThrowIfLost();
+            if (addressLow < DataFlashBase)
+            {
+                for (var i = 0; i < buffer.Length; i++) WriteRegister(addressLow + (uint) (4*i), buffer[i]);
+                return;
+            }
+            var flash = File.Exists(FlashFile) ? File.ReadAllBytes(FlashFile) : new byte[0];
+            var end = (int) (addressLow - DataFlashBase) + 4*buffer.Length;
+            if (end > DataFlashSize) throw new FC2Exception(ErrorType.Failed, "Past the end of the data flash");
+            if (flash.Length < end) Array.Resize(ref flash, end);
+            for (var i = 0; i < buffer.Length; i++) BitConverter.GetBytes(buffer[i]).CopyTo(flash, (int) (addressLow - DataFlashBase) + 4*i);
+            File.WriteAllBytes(FlashFile, flash);
+        }
+
+        private string FlashFile
+        {
+            get { return Path.Combine(_folder, ".dataflash"); }
+        }
+
         public EmbeddedImageInfo GetEmbeddedImageInfo()
         {
             return _embedded;
@@ -132,6 +202,8 @@ namespace FlyCapture2Managed
             uint value;
             lock (_lock)
             {
+                if (address == DataFlashCtrl) return 0x80000000 | DataFlashSize;
+                if (address == DataFlashData) return DataFlashBase;
                 return _registers.TryGetValue(address, out value) ? value : 0;
             }
         }

@@ -70,6 +70,30 @@ namespace FlyCapture2Managed
         public uint valueB;
     }
 
+    public class CameraPropertyInfo
+    {
+        public CameraPropertyInfo(PropertyType type)
+        {
+            this.type = type;
+        }
+
+        public PropertyType type;
+        public bool present;
+        public bool absValSupported;
+        public float absMin;
+        public float absMax;
+        public uint min;
+        public uint max;
+    }
+
+    public class CameraInfo
+    {
+        public uint serialNumber;
+        public string modelName;
+        public string vendorName;
+        public bool isColorCamera;
+    }
+
     public class EmbeddedImageInfoProperty
     {
         public bool available = true;
