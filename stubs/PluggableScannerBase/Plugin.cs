@@ -7,7 +7,6 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using Common;
-using SevenZip;
 
 namespace PluggableScannerBase
 {
@@ -50,20 +49,6 @@ namespace PluggableScannerBase
         public static Scanner GetScannerByName(string name)
         {
             return scannerList.FirstOrDefault(s => s.ScannerName == name);
-        }
-
-        /// <summary>Imports a scanner archive as the host does: the plug-in checks it, then it is unpacked into scannerDir and loaded.</summary>
-        public static Scanner ImportScanner(Plugin plugin, Stream archive, string scannerDir)
-        {
-            if (!plugin.CanImportScanner(archive)) return null;
-            archive.Position = 0;
-            Files.CreateDirectory(scannerDir);
-            var extractor = new SevenZipExtractor(archive);
-            extractor.ExtractFiles(scannerDir, extractor.ArchiveFileNames.ToArray());
-            var scanner = plugin.CreateScanner(null, scannerDir);
-            if (scanner == null || !scanner.Load()) return null;
-            scannerList.Add(scanner);
-            return scanner;
         }
     }
 

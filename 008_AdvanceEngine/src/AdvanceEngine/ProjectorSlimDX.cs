@@ -219,7 +219,7 @@ namespace AdvanceEngine {
 
         internal override void preCache(Image[] imgList) {
             if (this.form.InvokeRequired) {
-                this.form.Invoke(new Action<Image[]>(this.preCache), imgList);
+                this.form.Invoke(new Action<Image[]>(this.preCache), new object[] { imgList });
                 return;
             }
 
