@@ -70,7 +70,11 @@ namespace PluggableScannerBase
                     element.InnerText = Text(value);
                 else if (value != null)
                     foreach (var item in (IEnumerable)value)
-                        element.AppendChild(doc.CreateElement(f.Item2.itemName)).InnerText = Text(item);
+                    {
+                        var e = (XmlElement)element.AppendChild(doc.CreateElement(f.Item2.itemName));
+                        if (item == null) e.SetAttribute("null", "true");
+                        else e.InnerText = Text(item);
+                    }
             }
             doc.Save(stream);
         }
@@ -101,7 +105,7 @@ namespace PluggableScannerBase
                         continue;
                     }
                     var items = element.ChildNodes.OfType<XmlElement>().Where(e => e.Name == f.Item2.itemName)
-                        .Select(e => Parse(e.InnerText, ItemType(type))).ToList();
+                        .Select(e => e.HasAttribute("null") ? null : Parse(e.InnerText, ItemType(type))).ToList();
                     var current = GetValue(f.Item1, o);
                     if (type.IsArray)
                     {
