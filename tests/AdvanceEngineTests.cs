@@ -305,11 +305,38 @@ namespace RetroScan.Tests
         }
 
         [Fact]
-        public void CanonCamera_ServesFrames_AndSetsItsShutterSpeed()
+        public void Scanner_WithOneCamera_CapturesTheLensPatterns_AndTheProjectorImage()
+        {
+            Environment.SetEnvironmentVariable("FLYCAPTURE_FRAMES", CameraFolder("cam1", Color.White));
+            var scanner = new AdvanceScanner("S1", Path.Combine(dir, "S1"));
+            ScannerManager.scannerList.Add(scanner);
+            Assert.True(scanner.SetProjectorID(Screen.PrimaryScreen.DeviceName));
+            Assert.True(scanner.SetCameraID(0, "PTGrey:0"));
+            Assert.False(scanner.IsDuo());
+            int id;
+            Assert.True(AdvanceEngine.Engine.CaptureCalibrationImage("S1", out id));
+            Assert.All(scanner.GetLensImageNames(id).Take(2).Concat(scanner.GetLensPointsNames(id).Take(2)), f => Assert.True(File.Exists(f), f));
+        }
+
+        [Fact]
+        public void StillCameras_ServeFrames_AndSetTheirShutterSpeed()
         {
             Environment.SetEnvironmentVariable("CANON_FRAMES", CameraFolder("canon", Color.White));
+            Environment.SetEnvironmentVariable("WIA_FRAMES", CameraFolder("wia", Color.White));
             try
             {
+                var wia = (CameraWIA)CameraFactory.Get("WIA:wia");
+                Assert.True(wia.Connect());
+                wia.SetShutterSpeed("1/30");
+                Assert.Equal("1/30", wia.GetShutterSpeed());
+                Assert.Equal(33.3, wia.exposureTime, 1);
+                wia.SetAperture("f/5.6");
+                Assert.Equal("f/5.6", wia.GetAperture());
+                Assert.True(wia.EnterScanMode());
+                wia.CaptureScanImage();
+                wia.PostCaptureScanImage();
+                Assert.Equal(new Size(16, 12), wia.GetImages().Single().Size);
+
                 var camera = (CameraCanon)CameraFactory.Get("Canon:0");
                 Assert.True(camera.Connect());
                 camera.exposureTime = 8;
@@ -324,6 +351,7 @@ namespace RetroScan.Tests
             finally
             {
                 Environment.SetEnvironmentVariable("CANON_FRAMES", null);
+                Environment.SetEnvironmentVariable("WIA_FRAMES", null);
             }
         }
 

@@ -92,7 +92,7 @@ namespace ScannerHost
                 var scan = (AdvanceScan)plugin.CreateScan(a[1]);
                 var counts = a.Skip(2).Where(x => x != "hdr").Select(int.Parse).ToArray();
                 if (counts.Length == 2) { scan.numBinaryImages = counts[0]; scan.numPhaseImages = counts[1]; }
-                if (!s.PreScan()) return false;
+                if (!s.SaveExposureState() || !s.PreScan()) return false;
                 try
                 {
                     return a.Contains("hdr") ? s.ScanHDR(scan) : s.Scan(scan);
@@ -100,6 +100,7 @@ namespace ScannerHost
                 finally
                 {
                     s.PostScan();
+                    s.RestoreExposureState();
                 }
             });
             Program.Add("lens", "NAME", "captures a calibration image of the board", a =>
