@@ -255,6 +255,7 @@ namespace RetroScan.Tests
             Assert.Equal(200, scanner.GetScanExposure(), 2);
 
             bool hdr;
+            Assert.True(scanner.SetExposure(16, true));
             Assert.True(scanner.AutoSetExposure(out hdr));
         }
 

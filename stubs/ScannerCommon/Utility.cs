@@ -40,36 +40,36 @@ namespace Common
             }
         }
 
-        private static byte Brightest(Bitmap bmp, int x, int y)
+        /// <summary>The brightest channel of each pixel.</summary>
+        private static byte[] Brightest(Bitmap bmp)
         {
-            var c = bmp.GetPixel(x, y);
-            return Math.Max(c.R, Math.Max(c.G, c.B));
+            var data = bmp.LockBits(new Rectangle(0, 0, bmp.Width, bmp.Height), ImageLockMode.ReadOnly, PixelFormat.Format24bppRgb);
+            var row = new byte[bmp.Width * 3];
+            var ret = new byte[bmp.Width * bmp.Height];
+            for (int y = 0; y < bmp.Height; y++)
+            {
+                System.Runtime.InteropServices.Marshal.Copy(data.Scan0 + y * data.Stride, row, 0, row.Length);
+                for (int x = 0; x < bmp.Width; x++)
+                    ret[y * bmp.Width + x] = Math.Max(row[3 * x], Math.Max(row[3 * x + 1], row[3 * x + 2]));
+            }
+            bmp.UnlockBits(data);
+            return ret;
         }
 
         /// <summary>Percentage (0-100) of the pixels that are saturated.</summary>
         public static double GetOverexposedPercentage(Bitmap bmp)
         {
             if (bmp == null || bmp.Width == 0 || bmp.Height == 0) return 0;
-            long over = 0;
-            for (int y = 0; y < bmp.Height; y++)
-                for (int x = 0; x < bmp.Width; x++)
-                    if (Brightest(bmp, x, y) >= 250) over++;
-            return 100.0 * over / ((long)bmp.Width * bmp.Height);
+            var v = Brightest(bmp);
+            return 100.0 * v.Count(b => b >= 250) / v.Length;
         }
 
         /// <summary>True when a lit image holds both saturated and near-black parts, more than one exposure can hold.</summary>
         public static bool CheckHDR(Bitmap bmp)
         {
             if (bmp == null || bmp.Width == 0 || bmp.Height == 0) return false;
-            long over = 0, under = 0, all = (long)bmp.Width * bmp.Height;
-            for (int y = 0; y < bmp.Height; y++)
-                for (int x = 0; x < bmp.Width; x++)
-                {
-                    var v = Brightest(bmp, x, y);
-                    if (v >= 250) over++;
-                    else if (v <= 10) under++;
-                }
-            return over * 100 > all && under * 10 > all;
+            var v = Brightest(bmp);
+            return v.Count(b => b >= 250) * 100L > v.Length && v.Count(b => b <= 10) * 10L > v.Length;
         }
 
         public static Image GetRGBImage(Size size, Color color)

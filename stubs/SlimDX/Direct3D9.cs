@@ -208,11 +208,17 @@ namespace SlimDX.Direct3D9
             {
                 g.Clear(Color.Black);
                 if (drawn == null || drawn.bitmap == null) return;
+                var bounds = new Rectangle(0, 0, window.ClientSize.Width, window.ClientSize.Height);
+                if (tint.ToArgb() == Color.White.ToArgb())
+                {
+                    g.DrawImage(drawn.bitmap, bounds);
+                    return;
+                }
                 var matrix = new ColorMatrix { Matrix00 = tint.R / 255f, Matrix11 = tint.G / 255f, Matrix22 = tint.B / 255f };
                 using (var attributes = new ImageAttributes())
                 {
                     attributes.SetColorMatrix(matrix);
-                    g.DrawImage(drawn.bitmap, new Rectangle(0, 0, window.ClientSize.Width, window.ClientSize.Height),
+                    g.DrawImage(drawn.bitmap, bounds,
                         0, 0, drawn.bitmap.Width, drawn.bitmap.Height, GraphicsUnit.Pixel, attributes);
                 }
             }
