@@ -92,7 +92,7 @@ namespace PluggableScannerBase
         {
             var id = lensImageIDs.Count == 0 ? 0 : lensImageIDs.Max() + 1;
             lensImageIDs.Add(id);
-            Files.CreateDirectory(lensDir);
+            for (int c = 0; c < 3; c++) Files.CreateDirectory(Path.Combine(lensDir, c.ToString()));
             return id;
         }
 
@@ -100,13 +100,13 @@ namespace PluggableScannerBase
         public List<string> GetLensImageNames(int id)
         {
             var ext = GetCameraExtensions();
-            return Enumerable.Range(0, 3).Select(c => Path.Combine(lensDir, string.Format("Image_{0:000}_{1}{2}", id, c, ext[c]))).ToList();
+            return Enumerable.Range(0, 3).Select(c => Path.Combine(lensDir, c.ToString(), string.Format("Image_{0:000}{1}", id, ext[c]))).ToList();
         }
 
         /// <summary>The board corner file found in each lens image.</summary>
         public List<string> GetLensPointsNames(int id)
         {
-            return Enumerable.Range(0, 3).Select(c => Path.Combine(lensDir, string.Format("Points_{0:000}_{1}.txt", id, c))).ToList();
+            return Enumerable.Range(0, 3).Select(c => Path.Combine(lensDir, c.ToString(), string.Format("Points_{0:000}.txt", id))).ToList();
         }
 
         public void DeleteLensImage(int id)
@@ -117,7 +117,24 @@ namespace PluggableScannerBase
 
         public void DeleteLensImages()
         {
-            foreach (var id in lensImageIDs.ToArray()) DeleteLensImage(id);
+            DeleteLensImages(lensImageIDs.ToList());
+        }
+
+        public void DeleteLensImages(List<int> ids)
+        {
+            foreach (var id in ids) DeleteLensImage(id);
+        }
+
+        /// <summary>The name shown for the index-th lens image.</summary>
+        public string LensImageFriendlyName(int index)
+        {
+            return "Image " + lensImageIDs[index];
+        }
+
+        public void DeleteRotaryCalibration()
+        {
+            Files.DeleteFile(rotaryCalibFullPath);
+            Files.DeleteDirectory(Path.Combine(Dir, "Rotary"));
         }
 
         private List<List<string>> PerCamera(Func<int, List<string>> names)
@@ -177,8 +194,20 @@ namespace PluggableScannerBase
         public abstract bool IsVideoRunning();
         public abstract bool IsVideoRunning(int camID);
         public bool IsVideoStarting() { return false; }
-        public bool StartVideo() { return IsVideoRunning() || DoStartVideo(); }
-        public bool StopVideo() { return DoStopVideo(); }
+        public bool StartVideo()
+        {
+            if (IsVideoRunning()) return true;
+            var ret = DoStartVideo();
+            EngineHandler.CallVideoChanged(scannerID);
+            return ret;
+        }
+
+        public bool StopVideo()
+        {
+            var ret = DoStopVideo();
+            EngineHandler.CallVideoChanged(scannerID);
+            return ret;
+        }
         protected abstract bool DoStartVideo();
         protected abstract bool DoStopVideo();
         public abstract bool CaptureVideoImage(int camID, ref Bitmap bmp);

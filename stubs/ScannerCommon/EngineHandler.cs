@@ -7,15 +7,19 @@ namespace Common
 {
     public static class EngineHandler
     {
-        public enum CalibrationEventState { Image, ImportedFromCamera, ScannerLoad }
+        public enum CalibrationEventState { Image, ImportedFromCamera, ScannerLoad, CALIB_DELETED_FILES, SelectedFrameChanged, CalibrationDeleted }
+
+        public delegate void ScannerEventHandler(string scannerID);
+        public delegate void CalibrationEventHandler(CalibrationEventState state, string scannerID);
 
         public static Control uiControl;
 
-        public static event Action<string> ScannerConnectionChanged;
-        public static event Action<string> ScannerPreSettingChange;
-        public static event Action<string> ScannerSettingChanged;
-        public static event Action<string> CaptureCompleted;
-        public static event Action<CalibrationEventState, string> CalibrationUpdate;
+        public static event ScannerEventHandler ScannerConnectionChanged;
+        public static event ScannerEventHandler ScannerPreSettingChange;
+        public static event ScannerEventHandler ScannerSettingChanged;
+        public static event ScannerEventHandler CaptureCompleted;
+        public static event ScannerEventHandler VideoChanged;
+        public static event CalibrationEventHandler CalibrationUpdate;
 
         public static void CallScannerConnectionChanged(string scannerID) { ScannerConnectionChanged?.Invoke(scannerID); }
         public static void CallScannerPreSettingChange(string scannerID) { ScannerPreSettingChange?.Invoke(scannerID); }
@@ -37,6 +41,15 @@ namespace Common
         public static T Invoke<T>(Func<T> func)
         {
             return InvokeRequired ? (T)uiControl.Invoke(func) : func();
+        }
+
+        public static void CallVideoChanged(string scannerID) { VideoChanged?.Invoke(scannerID); }
+
+        /// <summary>Runs the action on the UI thread later (at once, with no UI).</summary>
+        public static void BeginInvoke(Action action)
+        {
+            if (uiControl != null && uiControl.IsHandleCreated) uiControl.BeginInvoke(action);
+            else action();
         }
 
         public static void InvokeIfRequired(Action action)

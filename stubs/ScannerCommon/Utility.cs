@@ -72,6 +72,15 @@ namespace Common
             return v.Count(b => b >= 250) * 100L > v.Length && v.Count(b => b <= 10) * 10L > v.Length;
         }
 
+        /// <summary>The number a text ends in; -1 if it ends in none.</summary>
+        public static int ParseNumberAtEnd(string s)
+        {
+            int i = s.Length;
+            while (i > 0 && char.IsDigit(s[i - 1])) i--;
+            int n;
+            return i < s.Length && int.TryParse(s.Substring(i), out n) ? n : -1;
+        }
+
         public static Image GetRGBImage(Size size, Color color)
         {
             var bmp = new Bitmap(size.Width, size.Height, PixelFormat.Format24bppRgb);
@@ -108,6 +117,11 @@ namespace Common
             {
                 Report.Info(title + ": " + text);
                 job.Run();
+            }
+
+            public static void perform(GenericJob job, string title, string text, int steps)
+            {
+                perform(job, title, text);
             }
         }
     }

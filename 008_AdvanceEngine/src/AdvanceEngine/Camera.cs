@@ -111,6 +111,18 @@ namespace AdvanceEngine
         }
 
         /// <summary>
+        /// The exposures offered for the texture capture, as GetExposure gives them: evenly spread over the camera's range.
+        /// </summary>
+        internal virtual List<string> GetValidTextureExposures()
+        {
+            double min = 0, current = 0, max = 0;
+            if (!GetExposureInfo(ref min, ref current, ref max)) return null;
+            int steps = Math.Max(2, Properties.Settings.Default.Cameras_PointGrey_TextureExposureSteps);
+            return Enumerable.Range(0, steps).Select(i => ((float)(min + (max - min) * i / (steps - 1)))
+                .ToString(System.Globalization.CultureInfo.InvariantCulture)).ToList();
+        }
+
+        /// <summary>
         /// Sets the camera's white balance from the stored value; with none stored (0), stores the camera's.
         /// </summary>
         internal virtual void UpdateWhiteBalance(ref uint whiteBalance) { }

@@ -220,6 +220,11 @@ namespace AdvanceEngine
             return properties.shutterSpeed;
         }
 
+        internal override List<string> GetValidTextureExposures()
+        {
+            return new List<string>(properties.m_UsableTVList);
+        }
+
         internal override void SetExposure(string exposure)
         {
             properties.SetShutterSpeed(camera, exposure);

@@ -159,6 +159,11 @@ namespace AdvanceEngine
             return GetShutterSpeed();
         }
 
+        internal override List<string> GetValidTextureExposures()
+        {
+            return m_UsableShutterSpeedLookup.Keys.ToList();
+        }
+
         internal override void SetExposure(string exposure)
         {
             SetShutterSpeed(exposure);
