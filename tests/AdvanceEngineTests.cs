@@ -204,6 +204,9 @@ namespace RetroScan.Tests
         public void Scanner_CalibratesFromLensImages_ThenExportsAndImportsBack()
         {
             var scanner = Scanner();
+            Environment.SetEnvironmentVariable("WIA_FRAMES", CameraFolder("wia", Color.White));
+            Assert.True(scanner.SetCameraID(2, "WIA:wia"));
+            Environment.SetEnvironmentVariable("WIA_FRAMES", null);
             int id;
             Assert.False(AdvanceEngine.Engine.Calibrate("S1"));
             Assert.True(AdvanceEngine.Engine.CaptureCalibrationImage("S1", out id));
@@ -212,7 +215,9 @@ namespace RetroScan.Tests
             Report.Log.Clear();
             Assert.True(AdvanceEngine.Engine.Calibrate("S1"));
             Assert.True(scanner.IsCalibrated());
+            Assert.True(File.Exists(scanner.calibrationTextureFullName));
             Assert.Contains(Report.Log, l => l.Contains("Calibration succeeded") && l.Contains("Near depth"));
+            Assert.Contains(Report.Log, l => l.Contains("Texture calibration succeeded"));
             Calibrator calibrator;
             Assert.True(AdvanceEngine.Engine.CalibrateCameraAlignment("S1", out calibrator));
             Assert.True(calibrator.zFar > calibrator.zNear);
@@ -233,6 +238,7 @@ namespace RetroScan.Tests
             Assert.Equal("S1", imported.scannerID);
             Assert.Equal(scanner.GetCameraNames(), imported.GetCameraNames());
             Assert.Equal(File.ReadAllText(scanner.calibrationFullName), File.ReadAllText(imported.calibrationFullName));
+            Assert.True(File.Exists(imported.calibrationTextureFullName));
         }
 
         [Fact]
