@@ -34,22 +34,22 @@ namespace AdvanceUI
 
         public override Image PluginIcon32x32
         {
-            get { return AdvanceUI.Properties.Resources._32x32_quadalio_advance; }
+            get { return AdvanceUI.Properties.Resources._32x32_hdi_advance; }
         }
 
         public override Image PluginAddIcon32x32
         {
-            get { return AdvanceUI.Properties.Resources._32x32_quadalio_advance_add; }
+            get { return AdvanceUI.Properties.Resources._32x32_hdi_advance_add; }
         }
 
         public override Image PluginWarningIcon32x32
         {
-            get { return AdvanceUI.Properties.Resources._32x32_quadalio_advance_warning; }
+            get { return AdvanceUI.Properties.Resources._32x32_hdi_advance_warning; }
         }
 
         public override Image PluginErrorIcon32x32
         {
-            get { return AdvanceUI.Properties.Resources._32x32_quadalio_advance_disconnect; }
+            get { return AdvanceUI.Properties.Resources._32x32_hdi_advance_disconnect; }
         }
 
         public override PluginCtrl createDebugCtrl(string pluginID, string scanDir) {

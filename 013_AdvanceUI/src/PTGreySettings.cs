@@ -11,9 +11,6 @@ using DevExpress.LookAndFeel;
 using DevExpress.Utils;
 using DevExpress.XtraEditors;
 using DevExpress.XtraEditors.Controls;
-using DevExpress.XtraEditors.DXErrorProvider;
-using DevExpress.XtraEditors.Filtering;
-using DevExpress.XtraEditors.ViewInfo;
 
 using Common;
 using AdvanceEngine;
