@@ -77,6 +77,18 @@ namespace DevExpress.XtraEditors
             set { Text = value == null ? string.Empty : value.ToString(); }
         }
 
+        /// <summary>Text of an item selects it; any other text is shown with nothing selected.</summary>
+        public override string Text
+        {
+            get { return base.Text; }
+            set
+            {
+                var index = string.IsNullOrEmpty(value) ? -1 : FindStringExact(value);
+                if (index != base.SelectedIndex) base.SelectedIndex = index;
+                base.Text = value;
+            }
+        }
+
         public new int SelectedIndex
         {
             get { return base.SelectedIndex; }
