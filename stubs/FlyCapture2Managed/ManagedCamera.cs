@@ -57,7 +57,7 @@ namespace FlyCapture2Managed
         }
     }
 
-    public class ManagedCamera : IDisposable
+    public partial class ManagedCamera : IDisposable
     {
         private const int Width = 1296;
         private const int Height = 964;
@@ -120,6 +120,7 @@ namespace FlyCapture2Managed
 
         public void SetFormat7Configuration(Format7ImageSettings settings, uint packetSize)
         {
+            SetFormat7Configuration(settings, 100f);
         }
 
         public void SetProperty(CameraProperty property)
@@ -135,7 +136,7 @@ namespace FlyCapture2Managed
             {
                 return p;
             }
-            return new CameraProperty(type) {absControl = true, onOff = true, absValue = type == PropertyType.Shutter ? 16.66f : 0,
+            return new CameraProperty(type) {present = type != PropertyType.Temperature, absControl = true, onOff = true, absValue = type == PropertyType.Shutter ? 16.66f : 0,
                 valueA = type == PropertyType.WhiteBalance ? 550u : 0, valueB = type == PropertyType.WhiteBalance ? 810u : 0};
         }
 

@@ -6,12 +6,17 @@ namespace FlyCapture2Managed
 {
     public enum Mode { Mode0, Mode1, Mode2 }
 
-    /// <summary>Raw8 images from this stand-in already hold 24-bit BGR pixels.</summary>
-    public enum PixelFormat { PixelFormatRaw8, PixelFormatBgr }
+    /// <summary>Raw8 images from this stand-in already hold 24-bit BGR pixels. One bit each, as a camera lists those it supports in one bit field.</summary>
+    [Flags]
+    public enum PixelFormat : uint
+    {
+        PixelFormatRaw8 = 1, PixelFormatBgr = 2, PixelFormatMono8 = 4, PixelFormatMono16 = 8, PixelFormatRaw16 = 16, PixelFormatRgb8 = 32,
+        PixelFormat444Yuv8 = 64, PixelFormat422Yuv8 = 128, PixelFormat411Yuv8 = 256, PixelFormatRgbu = 512, PixelFormatBgru = 1024
+    }
 
     public enum ColorProcessingAlgorithm { Default, NearestNeighbor, IPP }
 
-    public enum PropertyType { Brightness, AutoExposure, Sharpness, WhiteBalance, Gamma, Shutter, Gain, FrameRate }
+    public enum PropertyType { Brightness, AutoExposure, Sharpness, WhiteBalance, Gamma, Shutter, Gain, FrameRate, Temperature }
 
     public enum ErrorType { Failed, NotConnected, NotFound, Timeout, DisconnectedCamera, ImageConsistencyError }
 
@@ -62,6 +67,7 @@ namespace FlyCapture2Managed
         }
 
         public PropertyType type;
+        public bool present;
         public bool absControl;
         public bool onOff;
         public bool autoManualMode;
@@ -92,6 +98,7 @@ namespace FlyCapture2Managed
         public string modelName;
         public string vendorName;
         public bool isColorCamera;
+        public uint iidcVersion;
     }
 
     public class EmbeddedImageInfoProperty

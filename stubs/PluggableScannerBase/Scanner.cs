@@ -92,21 +92,21 @@ namespace PluggableScannerBase
         {
             var id = lensImageIDs.Count == 0 ? 0 : lensImageIDs.Max() + 1;
             lensImageIDs.Add(id);
-            Files.CreateDirectory(lensDir);
+            for (int c = 0; c < 3; c++) Files.CreateDirectory(Path.Combine(lensDir, c.ToString()));
             return id;
         }
 
-        /// <summary>The image file of each camera (1, 2 or projector, texture) for a lens image.</summary>
+        /// <summary>The image file of each camera (1, 2 or projector, texture) for a lens image: Lens/camera/Image_id, ending in the id.</summary>
         public List<string> GetLensImageNames(int id)
         {
             var ext = GetCameraExtensions();
-            return Enumerable.Range(0, 3).Select(c => Path.Combine(lensDir, string.Format("Image_{0:000}_{1}{2}", id, c, ext[c]))).ToList();
+            return Enumerable.Range(0, 3).Select(c => Path.Combine(lensDir, c.ToString(), string.Format("Image_{0:000}{1}", id, ext[c]))).ToList();
         }
 
         /// <summary>The board corner file found in each lens image.</summary>
         public List<string> GetLensPointsNames(int id)
         {
-            return Enumerable.Range(0, 3).Select(c => Path.Combine(lensDir, string.Format("Points_{0:000}_{1}.txt", id, c))).ToList();
+            return Enumerable.Range(0, 3).Select(c => Path.Combine(lensDir, c.ToString(), string.Format("Points_{0:000}.txt", id))).ToList();
         }
 
         public void DeleteLensImage(int id)
@@ -118,6 +118,30 @@ namespace PluggableScannerBase
         public void DeleteLensImages()
         {
             foreach (var id in lensImageIDs.ToArray()) DeleteLensImage(id);
+        }
+
+        public void DeleteLensImages(List<int> ids)
+        {
+            foreach (var id in ids) DeleteLensImage(id);
+        }
+
+        /// <summary>The name the host shows for the lens image at a place in the list.</summary>
+        public string LensImageFriendlyName(int index)
+        {
+            return string.Format("Image {0}", lensImageIDs[index] + 1);
+        }
+
+        /// <summary>The scanner's saved preset (presetInfo.xml), if any.</summary>
+        public void DeletePreset()
+        {
+            Files.DeleteFile(Path.Combine(Dir, "presetInfo.xml"));
+        }
+
+        /// <summary>The rotary axis calibration and the board corners it was made from.</summary>
+        public void DeleteRotaryCalibration()
+        {
+            Files.DeleteFile(rotaryCalibFullPath);
+            Files.DeleteDirectory(Path.Combine(Dir, "Rotary"));
         }
 
         private List<List<string>> PerCamera(Func<int, List<string>> names)

@@ -7,19 +7,24 @@ namespace Common
 {
     public static class EngineHandler
     {
-        public enum CalibrationEventState { Image, ImportedFromCamera, ScannerLoad }
+        public enum CalibrationEventState { Image, ImportedFromCamera, ScannerLoad, SelectedFrameChanged, CalibrationDeleted, CALIB_DELETED_FILES }
+
+        public delegate void ScannerEventHandler(string scannerID);
 
         public static Control uiControl;
 
-        public static event Action<string> ScannerConnectionChanged;
+        public static event ScannerEventHandler ScannerConnectionChanged;
         public static event Action<string> ScannerPreSettingChange;
-        public static event Action<string> ScannerSettingChanged;
+        public static event ScannerEventHandler ScannerSettingChanged;
+        /// <summary>A scanner's camera video was started or stopped.</summary>
+        public static event ScannerEventHandler VideoChanged;
         public static event Action<string> CaptureCompleted;
         public static event Action<CalibrationEventState, string> CalibrationUpdate;
 
         public static void CallScannerConnectionChanged(string scannerID) { ScannerConnectionChanged?.Invoke(scannerID); }
         public static void CallScannerPreSettingChange(string scannerID) { ScannerPreSettingChange?.Invoke(scannerID); }
         public static void CallScannerSettingChanged(string scannerID) { ScannerSettingChanged?.Invoke(scannerID); }
+        public static void CallVideoChanged(string scannerID) { VideoChanged?.Invoke(scannerID); }
         public static void CallCaptureCompleted(string scannerID) { CaptureCompleted?.Invoke(scannerID); }
         public static void CallCalibrationUpdate(CalibrationEventState state, string scannerID) { CalibrationUpdate?.Invoke(state, scannerID); }
 
@@ -31,6 +36,13 @@ namespace Common
         public static void Invoke(Action action)
         {
             if (InvokeRequired) uiControl.Invoke(action);
+            else action();
+        }
+
+        /// <summary>Runs the action later on the UI thread.</summary>
+        public static void BeginInvoke(Action action)
+        {
+            if (uiControl != null && uiControl.IsHandleCreated) uiControl.BeginInvoke(action);
             else action();
         }
 

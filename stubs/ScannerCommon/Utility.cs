@@ -19,6 +19,15 @@ namespace Common
             if (value.CompareTo(max) > 0) value = max;
         }
 
+        /// <summary>The number that ends a name ("Image_012" gives 12); -1 if it ends in no digit.</summary>
+        public static int ParseNumberAtEnd(string name)
+        {
+            int start = name.Length;
+            while (start > 0 && char.IsDigit(name[start - 1])) start--;
+            int n;
+            return start < name.Length && int.TryParse(name.Substring(start), out n) ? n : -1;
+        }
+
         /// <summary>The exposures (ms) from min to max that are whole frames of the projector's refresh rate.</summary>
         public static List<double> GetExposureSteps(double min, double max, double refreshRate)
         {
@@ -108,6 +117,12 @@ namespace Common
             {
                 Report.Info(title + ": " + text);
                 job.Run();
+            }
+
+            /// <summary>As perform; steps is how many steps the host's progress bar would show.</summary>
+            public static void perform(GenericJob job, string title, string text, int steps)
+            {
+                perform(job, title, text);
             }
         }
     }

@@ -103,6 +103,14 @@ namespace AdvanceEngine
         {
             return exposureTime.ToString(System.Globalization.CultureInfo.InvariantCulture);
         }
+        /// <summary>The exposure settings, as text, the texture capture may choose from: whole projector frames within the camera's range.</summary>
+        internal virtual string[] GetValidTextureExposures()
+        {
+            double min = 0, current = 0, max = 0;
+            if (!GetExposureInfo(ref min, ref current, ref max)) return null;
+            return Utility.GetExposureSteps(min, max, Properties.Settings.Default.Projectors_RefreshRate)
+                .Select(e => ((float)e).ToString(System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+        }
         internal virtual void SetExposure(string exposure)
         {
             float value;

@@ -220,6 +220,11 @@ namespace AdvanceEngine
             return properties.shutterSpeed;
         }
 
+        internal override string[] GetValidTextureExposures()
+        {
+            return properties.m_UsableTVList.ToArray();
+        }
+
         internal override void SetExposure(string exposure)
         {
             properties.SetShutterSpeed(camera, exposure);

@@ -159,6 +159,11 @@ namespace AdvanceEngine
             return GetShutterSpeed();
         }
 
+        internal override string[] GetValidTextureExposures()
+        {
+            return m_UsableShutterSpeedLookup.Keys.ToArray();
+        }
+
         internal override void SetExposure(string exposure)
         {
             SetShutterSpeed(exposure);

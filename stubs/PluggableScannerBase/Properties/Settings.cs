@@ -22,6 +22,9 @@ namespace PluggableScannerBase.Properties
         public int Scanning_AutoExposure_ViewPercentY { get { return (int)this["Scanning_AutoExposure_ViewPercentY"]; } set { this["Scanning_AutoExposure_ViewPercentY"] = value; } }
 
         [global::System.Configuration.UserScopedSetting, global::System.Configuration.DefaultSettingValue("False")]
+        public bool Scanning_HDR_Enabled { get { return (bool)this["Scanning_HDR_Enabled"]; } set { this["Scanning_HDR_Enabled"] = value; } }
+
+        [global::System.Configuration.UserScopedSetting, global::System.Configuration.DefaultSettingValue("False")]
         public bool Scanning_Texture_EnableTextureCapture { get { return (bool)this["Scanning_Texture_EnableTextureCapture"]; } set { this["Scanning_Texture_EnableTextureCapture"] = value; } }
 
         [global::System.Configuration.UserScopedSetting, global::System.Configuration.DefaultSettingValue("-1")]
