@@ -13,7 +13,7 @@ namespace PluggableScannerBaseUI
     public class CameraPanel : XtraUserControl
     {
         protected readonly Scanner scanner;
-        protected readonly int cameraID;
+        public readonly int cameraID;
         protected readonly Bar menuBar = new Bar { Dock = DockStyle.Top };
         protected readonly ImageCtrl imageCtrlCamera = new ImageCtrl { Dock = DockStyle.Fill };
         private readonly Timer videoTimer = new Timer { Interval = 100 };
@@ -60,11 +60,18 @@ namespace PluggableScannerBaseUI
 
 namespace PluggableScannerBaseUI.Properties
 {
-    /// <summary>The host's tool bar icons: blank placeholder images.</summary>
+    /// <summary>The host's tool bar icons: blank (grey) placeholder images.</summary>
     public static class Resources
     {
-        public static Bitmap _16x16_live_view { get { return new Bitmap(16, 16); } }
-        public static Bitmap _16x16_screenshot { get { return new Bitmap(16, 16); } }
-        public static Bitmap _16x16_camera_settings { get { return new Bitmap(16, 16); } }
+        public static Bitmap _16x16_live_view { get { return Blank(); } }
+        public static Bitmap _16x16_screenshot { get { return Blank(); } }
+        public static Bitmap _16x16_camera_settings { get { return Blank(); } }
+
+        private static Bitmap Blank()
+        {
+            var bmp = new Bitmap(16, 16);
+            using (var g = Graphics.FromImage(bmp)) g.Clear(Color.Gray);
+            return bmp;
+        }
     }
 }

@@ -132,6 +132,8 @@ namespace DevExpress.XtraBars
         public BarEditItem() : base(new ToolStripComboBox())
         {
             combo = (ToolStripComboBox)Item;
+            // Mono's tool strip host disposes its combo box from the finalizer thread, which fails; the bar disposes it with itself.
+            GC.SuppressFinalize(combo);
             combo.KeyPress += (o, e) => e.Handled = true;
             combo.SelectedIndexChanged += (o, e) => EditValue = combo.SelectedItem;
         }
