@@ -135,7 +135,7 @@ namespace DevExpress.XtraBars
             // Mono's tool strip host disposes its combo box from the finalizer thread, which fails; the bar disposes it with itself.
             GC.SuppressFinalize(combo);
             combo.KeyPress += (o, e) => e.Handled = true;
-            combo.SelectedIndexChanged += (o, e) => EditValue = combo.SelectedItem;
+            combo.SelectedIndexChanged += (o, e) => { if (!(edit is RepositoryItemComboBox) || !((RepositoryItemComboBox)edit).Items.clearing) EditValue = combo.SelectedItem; };
         }
 
         public event EventHandler EditValueChanged;

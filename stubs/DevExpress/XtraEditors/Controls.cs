@@ -46,6 +46,9 @@ namespace DevExpress.XtraEditors.Controls
         private readonly List<object> items = new List<object>();
         private ComboBox box;
 
+        /// <summary>True while the list is cleared: the selection the box drops is no change of the editor's value.</summary>
+        internal bool clearing;
+
         internal void Attach(ComboBox comboBox)
         {
             box = comboBox;
@@ -72,7 +75,9 @@ namespace DevExpress.XtraEditors.Controls
         public void Clear()
         {
             items.Clear();
-            if (box != null) box.Items.Clear();
+            clearing = true;
+            try { if (box != null) box.Items.Clear(); }
+            finally { clearing = false; }
         }
 
         public IEnumerator GetEnumerator() { return items.GetEnumerator(); }

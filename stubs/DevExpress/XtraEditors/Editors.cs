@@ -58,7 +58,7 @@ namespace DevExpress.XtraEditors
     {
         private object editValue;
         private int lastIndex = -1;
-        private bool changing, reverting;
+        private bool changing, reverting, quiet;
 
         public ComboBoxEdit()
         {
@@ -77,15 +77,24 @@ namespace DevExpress.XtraEditors
             set { Text = value == null ? string.Empty : value.ToString(); }
         }
 
-        /// <summary>Text of an item selects it; any other text is shown with nothing selected.</summary>
+        /// <summary>
+        /// A value equal to an item selects it; any other text is only shown (the Windows Forms combo
+        /// box may then select, without events, an item showing that text).
+        /// </summary>
         public override string Text
         {
             get { return base.Text; }
             set
             {
-                var index = string.IsNullOrEmpty(value) ? -1 : FindStringExact(value);
+                var index = -1;
+                for (var i = 0; i < Items.Count && index < 0; i++)
+                    if (Equals(Items[i], value)) index = i;
                 if (index != base.SelectedIndex) base.SelectedIndex = index;
-                base.Text = value;
+                quiet = true;
+                try { base.Text = value; }
+                finally { quiet = false; }
+                lastIndex = base.SelectedIndex;
+                editValue = SelectedItem;
             }
         }
 
@@ -104,7 +113,7 @@ namespace DevExpress.XtraEditors
 
         protected override void OnSelectedIndexChanged(EventArgs e)
         {
-            if (reverting) return;
+            if (reverting || quiet || Properties.Items.clearing) return;
             if (!changing)
             {
                 var index = base.SelectedIndex;
