@@ -131,6 +131,11 @@ namespace PluggableScannerBase
             return "Image " + lensImageIDs[index];
         }
 
+        /// <summary>The host's scan presets: this stand-in host keeps none, so there is nothing to delete.</summary>
+        public void DeletePreset()
+        {
+        }
+
         public void DeleteRotaryCalibration()
         {
             Files.DeleteFile(rotaryCalibFullPath);
