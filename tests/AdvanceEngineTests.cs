@@ -21,7 +21,7 @@ namespace RetroScan.Tests
     /// <summary>
     /// The 008 plug-in's jobs. The host's licence refuses its scanners, so the scanners here are made
     /// directly, behind the check. Cameras are folders of tiny images (FLYCAPTURE_FRAMES, CANON_FRAMES);
-    /// the projector is the primary screen.
+    /// the projector is the primary screen. Tests with the projector window run on the test run's one UI thread.
     /// </summary>
     [Collection("Camera")]
     public class AdvanceEngineTests : IDisposable
@@ -37,7 +37,7 @@ namespace RetroScan.Tests
 
         public void Dispose()
         {
-            plugin.Exit();
+            MainProgramTests.OnUi(plugin.Exit);
             ScannerManager.scannerList.Clear();
             Environment.SetEnvironmentVariable("FLYCAPTURE_FRAMES", null);
             Directory.Delete(dir, true);
@@ -179,150 +179,168 @@ namespace RetroScan.Tests
         [Fact]
         public void Scanner_ScansAndHDRScans_IntoTheScanFolder()
         {
-            var scanner = Scanner();
-            Assert.True(scanner.SetPattern("Focus"));
-            foreach (var hdr in new[] { false, true })
+            MainProgramTests.OnUi(() =>
             {
-                var scan = (AdvanceScan)plugin.CreateScan(Path.Combine(dir, "scan" + hdr));
-                scan.numBinaryImages = 2;
-                scan.numPhaseImages = 2;
-                Assert.True(scanner.PreScan());
-                Assert.True(hdr ? scanner.ScanHDR(scan) : scanner.Scan(scan));
-                Assert.True(scanner.PostScan());
-                var images = scan.ScanImageNamesFullPath;
-                Assert.Equal(2, images.Count);
-                Assert.All(images.SelectMany(l => l), f => Assert.True(File.Exists(f), f));
-                Assert.Equal(6, images[0].Count);
-                Assert.True(scan.Load());
-            }
-            Assert.Equal("Focus", scanner.GetPattern());
-            Assert.True(scanner.Disconnect());
-            Assert.False(scanner.IsConnected());
+                var scanner = Scanner();
+                Assert.True(scanner.SetPattern("Focus"));
+                foreach (var hdr in new[] { false, true })
+                {
+                    var scan = (AdvanceScan)plugin.CreateScan(Path.Combine(dir, "scan" + hdr));
+                    scan.numBinaryImages = 2;
+                    scan.numPhaseImages = 2;
+                    Assert.True(scanner.PreScan());
+                    Assert.True(hdr ? scanner.ScanHDR(scan) : scanner.Scan(scan));
+                    Assert.True(scanner.PostScan());
+                    var images = scan.ScanImageNamesFullPath;
+                    Assert.Equal(2, images.Count);
+                    Assert.All(images.SelectMany(l => l), f => Assert.True(File.Exists(f), f));
+                    Assert.Equal(6, images[0].Count);
+                    Assert.True(scan.Load());
+                }
+                Assert.Equal("Focus", scanner.GetPattern());
+                Assert.True(scanner.Disconnect());
+                Assert.False(scanner.IsConnected());
+            });
         }
 
         [Fact]
         public void Scanner_CalibratesFromLensImages_ThenExportsAndImportsBack()
         {
-            var scanner = Scanner();
-            Environment.SetEnvironmentVariable("WIA_FRAMES", CameraFolder("wia", Color.White));
-            Assert.True(scanner.SetCameraID(2, "WIA:wia"));
-            Environment.SetEnvironmentVariable("WIA_FRAMES", null);
-            int id;
-            Assert.False(AdvanceEngine.Engine.Calibrate("S1"));
-            Assert.True(AdvanceEngine.Engine.CaptureCalibrationImage("S1", out id));
-            Assert.True(AdvanceEngine.Engine.CaptureCalibrationImage("S1", out id));
-            Assert.Equal(1, id);
-            Report.Log.Clear();
-            Assert.True(AdvanceEngine.Engine.Calibrate("S1"));
-            Assert.True(scanner.IsCalibrated());
-            Assert.True(File.Exists(scanner.calibrationTextureFullName));
-            Assert.Contains(Report.Log, l => l.Contains("Calibration succeeded") && l.Contains("Near depth"));
-            Assert.Contains(Report.Log, l => l.Contains("Texture calibration succeeded"));
-            Calibrator calibrator;
-            Assert.True(AdvanceEngine.Engine.CalibrateCameraAlignment("S1", out calibrator));
-            Assert.True(calibrator.zFar > calibrator.zNear);
+            MainProgramTests.OnUi(() =>
+            {
+                var scanner = Scanner();
+                Environment.SetEnvironmentVariable("WIA_FRAMES", CameraFolder("wia", Color.White));
+                Assert.True(scanner.SetCameraID(2, "WIA:wia"));
+                Environment.SetEnvironmentVariable("WIA_FRAMES", null);
+                int id;
+                Assert.False(AdvanceEngine.Engine.Calibrate("S1"));
+                Assert.True(AdvanceEngine.Engine.CaptureCalibrationImage("S1", out id));
+                Assert.True(AdvanceEngine.Engine.CaptureCalibrationImage("S1", out id));
+                Assert.Equal(1, id);
+                Report.Log.Clear();
+                Assert.True(AdvanceEngine.Engine.Calibrate("S1"));
+                Assert.True(scanner.IsCalibrated());
+                Assert.True(File.Exists(scanner.calibrationTextureFullName));
+                Assert.Contains(Report.Log, l => l.Contains("Calibration succeeded") && l.Contains("Near depth"));
+                Assert.Contains(Report.Log, l => l.Contains("Texture calibration succeeded"));
+                Calibrator calibrator;
+                Assert.True(AdvanceEngine.Engine.CalibrateCameraAlignment("S1", out calibrator));
+                Assert.True(calibrator.zFar > calibrator.zNear);
 
-            var archive = new MemoryStream();
-            Assert.True(scanner.Export(archive, false));
-            var extractor = new SevenZipExtractor(archive);
-            Assert.True(extractor.Check());
-            var info = new MemoryStream();
-            extractor.ExtractFile("scannerInfo.xml", info);
-            Assert.False(plugin.CanImportScanner(info));   // its cameras are busy (connected)
-            Assert.True(scanner.Disconnect());
-            Assert.True(plugin.CanImportScanner(info));
-            var importDir = Path.Combine(dir, "imported");
-            extractor.ExtractFiles(importDir, extractor.ArchiveFileNames.ToArray());
-            var imported = new AdvanceScanner(null, importDir);
-            Assert.True(imported.Load());
-            Assert.Equal("S1", imported.scannerID);
-            Assert.Equal(scanner.GetCameraNames(), imported.GetCameraNames());
-            Assert.Equal(File.ReadAllText(scanner.calibrationFullName), File.ReadAllText(imported.calibrationFullName));
-            Assert.True(File.Exists(imported.calibrationTextureFullName));
+                var archive = new MemoryStream();
+                Assert.True(scanner.Export(archive, false));
+                var extractor = new SevenZipExtractor(archive);
+                Assert.True(extractor.Check());
+                var info = new MemoryStream();
+                extractor.ExtractFile("scannerInfo.xml", info);
+                Assert.False(plugin.CanImportScanner(info));   // its cameras are busy (connected)
+                Assert.True(scanner.Disconnect());
+                Assert.True(plugin.CanImportScanner(info));
+                var importDir = Path.Combine(dir, "imported");
+                extractor.ExtractFiles(importDir, extractor.ArchiveFileNames.ToArray());
+                var imported = new AdvanceScanner(null, importDir);
+                Assert.True(imported.Load());
+                Assert.Equal("S1", imported.scannerID);
+                Assert.Equal(scanner.GetCameraNames(), imported.GetCameraNames());
+                Assert.Equal(File.ReadAllText(scanner.calibrationFullName), File.ReadAllText(imported.calibrationFullName));
+                Assert.True(File.Exists(imported.calibrationTextureFullName));
+            });
         }
 
         [Fact]
         public void Scanner_SetsExposure_StepsIt_AndKeepsTheMarkerExposure()
         {
-            var scanner = Scanner();
-            Assert.True(scanner.SetExposure(33, true));
-            Assert.Equal(33.33, scanner.GetScanExposure(), 2);
-            scanner.IncrementExposure(1);
-            Assert.Equal(50, scanner.GetScanExposure(), 2);
-            Assert.True(scanner.SetExposureSize(20));
-            Assert.Equal(new[] { 50.0, 66.67, 83.33 }, scanner.GetHDRSteps().Select(e => Math.Round(e.ShutterSpeed, 2)));
-            Assert.False(scanner.HasMarkerExposure());
-            scanner.SetMarkerExposure();
-            Assert.True(scanner.HasMarkerExposure());
-            Assert.Equal(50, scanner.GetMarkerExposure(), 2);
-            scanner.ClearMarkerExposure();
-            Assert.False(scanner.HasMarkerExposure());
-            Assert.True(scanner.SetExposure(5000, true));
-            Assert.Equal(200, scanner.GetScanExposure(), 2);
+            MainProgramTests.OnUi(() =>
+            {
+                var scanner = Scanner();
+                Assert.True(scanner.SetExposure(33, true));
+                Assert.Equal(33.33, scanner.GetScanExposure(), 2);
+                scanner.IncrementExposure(1);
+                Assert.Equal(50, scanner.GetScanExposure(), 2);
+                Assert.True(scanner.SetExposureSize(20));
+                Assert.Equal(new[] { 50.0, 66.67, 83.33 }, scanner.GetHDRSteps().Select(e => Math.Round(e.ShutterSpeed, 2)));
+                Assert.False(scanner.HasMarkerExposure());
+                scanner.SetMarkerExposure();
+                Assert.True(scanner.HasMarkerExposure());
+                Assert.Equal(50, scanner.GetMarkerExposure(), 2);
+                scanner.ClearMarkerExposure();
+                Assert.False(scanner.HasMarkerExposure());
+                Assert.True(scanner.SetExposure(5000, true));
+                Assert.Equal(200, scanner.GetScanExposure(), 2);
 
-            bool hdr;
-            Assert.True(scanner.SetExposure(16, true));
-            Assert.True(scanner.AutoSetExposure(out hdr));
+                bool hdr;
+                Assert.True(scanner.SetExposure(16, true));
+                Assert.True(scanner.AutoSetExposure(out hdr));
+            });
         }
 
         [Fact]
         public void Scanner_ShowsLiveVideo_AndTheProjectorPatterns()
         {
-            var scanner = Scanner();
-            Bitmap frame = null;
-            Assert.True(scanner.IsVideoRunning());
-            Assert.True(scanner.StopVideo());
-            Assert.False(scanner.CaptureVideoImage(0, ref frame));
-            Assert.True(scanner.StartVideo());
-            Assert.True(scanner.CaptureVideoImage(1, ref frame));
-            Assert.Equal(new Size(1296, 964), frame.Size);
-            Assert.True(scanner.StopVideo());
-            Assert.False(scanner.IsVideoRunning());
-
-            Assert.Equal(new[] { "None", "Focus", "Phase", "White", "Black" }, scanner.GetPatternNames());
-            foreach (var pattern in scanner.GetPatternNames())
+            MainProgramTests.OnUi(() =>
             {
-                Assert.True(scanner.SetPattern(pattern));
-                Assert.Equal(pattern, scanner.GetPattern());
-            }
-            Assert.True(scanner.SetPattern("no such pattern"));
-            Assert.Equal("None", scanner.GetPattern());
+                var scanner = Scanner();
+                Bitmap frame = null;
+                Assert.True(scanner.IsVideoRunning());
+                Assert.True(scanner.StopVideo());
+                Assert.False(scanner.CaptureVideoImage(0, ref frame));
+                Assert.True(scanner.StartVideo());
+                Assert.True(scanner.CaptureVideoImage(1, ref frame));
+                Assert.Equal(new Size(1296, 964), frame.Size);
+                Assert.True(scanner.StopVideo());
+                Assert.False(scanner.IsVideoRunning());
+
+                Assert.Equal(new[] { "None", "Focus", "Phase", "White", "Black" }, scanner.GetPatternNames());
+                foreach (var pattern in scanner.GetPatternNames())
+                {
+                    Assert.True(scanner.SetPattern(pattern));
+                    Assert.Equal(pattern, scanner.GetPattern());
+                }
+                Assert.True(scanner.SetPattern("no such pattern"));
+                Assert.Equal("None", scanner.GetPattern());
+            });
         }
 
         [Fact]
         public void Scanner_CalibratesTheRotaryAxis_AndTheWhiteBalance()
         {
-            var scanner = Scanner(Color.FromArgb(255, 200, 100));
-            File.WriteAllText(scanner.calibrationFullName, "calibrated");
-            Assert.False(scanner.RotaryAxisCalibrate(1));
-            foreach (var set in new[] { "1", "2" })
+            MainProgramTests.OnUi(() =>
             {
-                Directory.CreateDirectory(Path.Combine(scanner.Dir, "Rotary", set));
-                File.WriteAllText(Path.Combine(scanner.Dir, "Rotary", set, "p.txt"), set == "1" ? "10 20\n30 40" : "50 60");
-            }
-            Assert.True(scanner.RotaryAxisCalibrate(1));
-            Assert.Contains("centre 35 45", File.ReadAllText(scanner.rotaryCalibFullPath));
+                var scanner = Scanner(Color.FromArgb(255, 200, 100));
+                File.WriteAllText(scanner.calibrationFullName, "calibrated");
+                Assert.False(scanner.RotaryAxisCalibrate(1));
+                foreach (var set in new[] { "1", "2" })
+                {
+                    Directory.CreateDirectory(Path.Combine(scanner.Dir, "Rotary", set));
+                    File.WriteAllText(Path.Combine(scanner.Dir, "Rotary", set, "p.txt"), set == "1" ? "10 20\n30 40" : "50 60");
+                }
+                Assert.True(scanner.RotaryAxisCalibrate(1));
+                Assert.Contains("centre 35 45", File.ReadAllText(scanner.rotaryCalibFullPath));
 
-            var camera = (CameraPTGrey)scanner.camera1;
-            uint red, blue;
-            PTGreyHelper.SetWhiteBalance(camera, 500, 500);
-            Assert.True(scanner.CalculateWhiteBalance());
-            PTGreyHelper.GetWhiteBalance(camera, out red, out blue);
-            Assert.True(red < 500 && blue > 500, red + "/" + blue);
+                var camera = (CameraPTGrey)scanner.camera1;
+                uint red, blue;
+                PTGreyHelper.SetWhiteBalance(camera, 500, 500);
+                Assert.True(scanner.CalculateWhiteBalance());
+                PTGreyHelper.GetWhiteBalance(camera, out red, out blue);
+                Assert.True(red < 500 && blue > 500, red + "/" + blue);
+            });
         }
 
         [Fact]
         public void Scanner_WithOneCamera_CapturesTheLensPatterns_AndTheProjectorImage()
         {
-            Environment.SetEnvironmentVariable("FLYCAPTURE_FRAMES", CameraFolder("cam1", Color.White));
-            var scanner = new AdvanceScanner("S1", Path.Combine(dir, "S1"));
-            ScannerManager.scannerList.Add(scanner);
-            Assert.True(scanner.SetProjectorID(Screen.PrimaryScreen.DeviceName));
-            Assert.True(scanner.SetCameraID(0, "PTGrey:0"));
-            Assert.False(scanner.IsDuo());
-            int id;
-            Assert.True(AdvanceEngine.Engine.CaptureCalibrationImage("S1", out id));
-            Assert.All(scanner.GetLensImageNames(id).Take(2).Concat(scanner.GetLensPointsNames(id).Take(2)), f => Assert.True(File.Exists(f), f));
+            MainProgramTests.OnUi(() =>
+            {
+                Environment.SetEnvironmentVariable("FLYCAPTURE_FRAMES", CameraFolder("cam1", Color.White));
+                var scanner = new AdvanceScanner("S1", Path.Combine(dir, "S1"));
+                ScannerManager.scannerList.Add(scanner);
+                Assert.True(scanner.SetProjectorID(Screen.PrimaryScreen.DeviceName));
+                Assert.True(scanner.SetCameraID(0, "PTGrey:0"));
+                Assert.False(scanner.IsDuo());
+                int id;
+                Assert.True(AdvanceEngine.Engine.CaptureCalibrationImage("S1", out id));
+                Assert.All(scanner.GetLensImageNames(id).Take(2).Concat(scanner.GetLensPointsNames(id).Take(2)), f => Assert.True(File.Exists(f), f));
+            });
         }
 
         [Fact]
