@@ -1205,7 +1205,7 @@ namespace TriggeredCamera
         }
 
         /// <summary>
-        /// Crops the chosen region into a new bitmap of the gauge's output size and tags it. For
+        /// Crops the chosen region into a new bitmap of the gauge's output size (of the region's, when larger) and tags it. For
         /// positive film the lookup table is first applied in place to the whole image, so the
         /// source image changes. The caller owns the returned bitmap.
         /// </summary>
@@ -1259,7 +1259,7 @@ namespace TriggeredCamera
             {
                 // Copies just the source region into its own bitmap, so its rows start at zero.
                 var sourceImage = image.bitmap.Clone(source, PixelFormat.Format24bppRgb);
-                targetBitmap = new Bitmap(parameters.Width, parameters.Height, PixelFormat.Format24bppRgb);
+                targetBitmap = new Bitmap(Math.Max(parameters.Width, source.Width), Math.Max(parameters.Height, source.Height), PixelFormat.Format24bppRgb);
                 // When the region was clipped at the top, it is placed lower in the output so its
                 // bottom meets the output's bottom: a 600-row region in a 644-row output starts at
                 // row 44.
