@@ -1,5 +1,7 @@
 using System;
 using System.Drawing;
+using System.Threading.Tasks;
+using Common;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Threading;
@@ -54,6 +56,67 @@ namespace RetroScan.Tests
             var p = frame.GetPixel(x, y);
             var shown = p.R > p.B + 60 ? Red : p.B > p.R + 60 ? Blue : Color.Empty;
             Assert.True(shown == picture, picture + " expected at " + x + "," + y + ", read " + p);
+        }
+
+        /// <summary>
+        /// Runs the scan pipeline as the Start button does, writing to a new .film, until it has shown
+        /// the given number of frames (then cancels) or ends; returns the film path and what it reported.
+        /// </summary>
+        private static (string film, string report) Scan(bool negate, int frames, Action<int> onFrame = null)
+        {
+            SynchronizationContext.SetSynchronizationContext(new SynchronizationContext());
+            var output = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            string report = null;
+            using (var pipeline = new ImagePipeline())
+            using (var done = new ManualResetEventSlim())
+            {
+                ImagePipeline.ColorOffset = new ColorAdjustment(0, 0, 0, 0, negate);
+                ImagePipeline.Sharpening = 3.0;
+                pipeline.DoneAction = t => { report = t.IsFaulted ? t.Exception.ToString() : ((Task<string>)t).Result; done.Set(); };
+                var shown = 0;
+                pipeline.PipelineStart(0, "Chameleon", output, 17f, false, false, false, false, false, false, false, 2481,
+                    false, false, true, false, 0, bitmap =>
+                    {
+                        shown++;
+                        onFrame?.Invoke(shown);
+                        if (shown == frames)
+                            pipeline.PipelineCancel();
+                    });
+                Assert.True(done.Wait(60000), "the scan did not end");
+            }
+            return (output + ".film", report);
+        }
+
+        [Theory]
+        [InlineData(false)] // positive: the picture as it is
+        [InlineData(true)]  // negative: the picture inverted, red turning cyan
+        public void ScanWritesTheFramedPicturesToTheFilm(bool negate)
+        {
+            CameraFrames((Color.Green, false), (Red, true));
+            var (film, report) = Scan(negate, 3);
+            Assert.Equal(string.Empty, report);
+            Assert.Equal(3, ImagePipeline.Super8Frames);
+            using (var read = FilmFile.Read(film))
+            {
+                Assert.Equal(3, read.Count);
+                for (var i = 0; i < read.Count; i++)
+                using (var frame = new Bitmap(read[i]))
+                {
+                    Assert.Equal(new Size(1002, 720), frame.Size);
+                    foreach (var p in new[] { frame.GetPixel(10, 10), frame.GetPixel(990, 710) })
+                        Assert.True(negate ? p.G > p.R + 60 && p.B > p.R + 60 : p.R > p.G + 60 && p.R > p.B + 60, p.ToString());
+                }
+            }
+            File.Delete(film);
+        }
+
+        [Fact]
+        public void ScanReportsALostCamera()
+        {
+            var folder = CameraFrames((Color.Green, false), (Red, true));
+            var (film, report) = Scan(false, 0, shown => { if (shown == 1) Directory.Delete(folder, true); });
+            Assert.Contains("not connected", report);
+            File.Delete(film);
         }
 
         [Fact]

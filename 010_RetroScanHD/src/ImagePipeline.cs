@@ -656,6 +656,7 @@ namespace RetroScanHD
                     }
                     bitmap = reader.ReadFrame(tokenSource);
                     output.Add(bitmap, token);
+                    bitmap = null; // the next stage owns it now
                 }
                 output.CompleteAdding();
                 reader.Close();
