@@ -62,7 +62,7 @@ namespace RetroScan.Tests
         /// Runs the scan pipeline as the Start button does, writing to a new .film, until it has shown
         /// the given number of frames (then cancels) or ends; returns the film path and what it reported.
         /// </summary>
-        private static (string film, string report) Scan(bool negate, int frames, Action<int> onFrame = null)
+        private static (string film, string report) Scan(bool negate, int frames, Action<int> onFrame = null, bool trigger = false)
         {
             SynchronizationContext.SetSynchronizationContext(new SynchronizationContext());
             var output = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
@@ -75,7 +75,7 @@ namespace RetroScan.Tests
                 pipeline.DoneAction = t => { report = t.IsFaulted ? t.Exception.ToString() : ((Task<string>)t).Result; done.Set(); };
                 var shown = 0;
                 pipeline.PipelineStart(0, "Chameleon", output, 17f, false, false, false, false, false, false, false, 2481,
-                    false, false, true, false, 0, bitmap =>
+                    trigger, false, !trigger, false, 0, bitmap =>
                     {
                         shown++;
                         onFrame?.Invoke(shown);
@@ -106,6 +106,25 @@ namespace RetroScan.Tests
                     foreach (var p in new[] { frame.GetPixel(10, 10), frame.GetPixel(990, 710) })
                         Assert.True(negate ? p.G > p.R + 60 && p.B > p.R + 60 : p.R > p.G + 60 && p.R > p.B + 60, p.ToString());
                 }
+            }
+            File.Delete(film);
+        }
+
+        [Fact]
+        public void TriggeredScanWithoutStabilisationWritesTheFixedCrop()
+        {
+            // Trigger mode is what a registration would allow; the test sets it behind that check.
+            CameraFrames((Red, true));
+            var (film, report) = Scan(false, 2, trigger: true);
+            Assert.Equal(string.Empty, report);
+            using (var read = FilmFile.Read(film))
+            using (var frame = new Bitmap(read[1]))
+            {
+                Assert.Equal(new Size(1002, 720), frame.Size);
+                var top = frame.GetPixel(500, 600);
+                var bottom = frame.GetPixel(500, 714);
+                Assert.True(top.R > top.G + 60, top.ToString());
+                Assert.True(Math.Abs(bottom.R - bottom.G) < 30, bottom.ToString()); // below the picture: the fixed crop
             }
             File.Delete(film);
         }
@@ -142,24 +161,22 @@ namespace RetroScan.Tests
         }
 
         [Theory]
-        [InlineData(true, 0, 904, 644, true)]    // stabilised: placed from the found hole, inside the picture
-        [InlineData(false, 0, 904, 644, false)]  // fixed: placed from the gauge's corner, 25 rows lower
-        [InlineData(true, -1, 1296, 964, true)]  // diagnostic: the full frame
-        public void TriggeredReaderCropsStabilisedFixedOrFullFrame(bool stabilization, int mode, int width, int height, bool bottomInPicture)
+        [InlineData(0, 904, 644)]   // capture: placed from the found hole, its bottom rows still in the picture
+        [InlineData(-1, 1296, 964)] // diagnostic: the full frame
+        public void TriggeredReaderCropsFromTheHoleOrShowsTheFullFrame(int mode, int width, int height)
         {
             CameraFrames((Red, true));
             using (var host = new Host())
             using (var tokens = new CancellationTokenSource())
             {
                 var reader = (IFileReaderAddIn)host.GetAddIn("Triggered Camera Frame Reader");
-                reader.Open("camera", 0, 0, 0, 0, mode, mode, Color.White, stabilization, false);
+                reader.Open("camera", 0, 0, 0, 0, mode, mode, Color.White, true, false);
                 using (var frame = reader.ReadFrame(tokens))
                 {
                     Assert.StartsWith("S8,", (string)frame.Tag);
                     Assert.Equal(new Size(width, height), frame.Size);
                     AssertPicture(Red, frame, frame.Size, 400, 300);
-                    var bottom = frame.GetPixel(400, 640);
-                    Assert.Equal(bottomInPicture, bottom.R > bottom.B + 60);
+                    AssertPicture(Red, frame, frame.Size, 400, 640);
                 }
                 reader.Close();
             }
