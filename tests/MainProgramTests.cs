@@ -20,7 +20,8 @@ namespace RetroScan.Tests
     /// <summary>
     /// The main program's jobs, driven in code through its own forms (under Xvfb). Albums are made in the
     /// capture folder of the drive "/" (the capture drive of the shipped RetroScan.xml) with unique titles,
-    /// and removed afterwards.
+    /// and removed afterwards. Other UI tests use its helpers: Mono's Windows Forms posts to the first UI thread it saw,
+    /// so every form of the test run lives on the one thread of OnUi.
     /// </summary>
     public class MainProgramTests
     {
@@ -46,7 +47,7 @@ namespace RetroScan.Tests
         }
 
         /// <summary>Runs the test body on the UI thread, as the program's Main does.</summary>
-        private static void OnUi(Action body)
+        internal static void OnUi(Action body)
         {
             Exception failure = null;
             using (var done = new ManualResetEventSlim())
@@ -63,18 +64,18 @@ namespace RetroScan.Tests
                 throw new Exception(failure.Message, failure);
         }
 
-        private static T Get<T>(object owner, string name)
+        internal static T Get<T>(object owner, string name)
         {
             return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
         }
 
-        private static void Call(object owner, string name, params object[] args)
+        internal static void Call(object owner, string name, params object[] args)
         {
             owner.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(owner, args);
         }
 
         /// <summary>Lets the message loop run until the condition holds.</summary>
-        private static void Pump(Func<bool> until, int milliseconds = 10000)
+        internal static void Pump(Func<bool> until, int milliseconds = 10000)
         {
             var end = DateTime.Now.AddMilliseconds(milliseconds);
             while (!until())
@@ -86,7 +87,7 @@ namespace RetroScan.Tests
         }
 
         /// <summary>Acts on the next form of this type once it shows (a modal dialog, say).</summary>
-        private static void WhenShown<TForm>(Action<TForm> act) where TForm : Form
+        internal static void WhenShown<TForm>(Action<TForm> act) where TForm : Form
         {
             var timer = new System.Windows.Forms.Timer { Interval = 50 };
             timer.Tick += (s, e) =>
@@ -101,14 +102,14 @@ namespace RetroScan.Tests
             timer.Start();
         }
 
-        private static void Click(object form, string button)
+        internal static void Click(object form, string button)
         {
             var control = Get<Control>(form, button);
             control.GetType().GetMethod("PerformClick", Type.EmptyTypes).Invoke(control, null);
         }
 
         /// <summary>Answers a message box or a Yes/No question, and returns its text.</summary>
-        private static Func<string> Answer<TForm>(string button) where TForm : Form
+        internal static Func<string> Answer<TForm>(string button) where TForm : Form
         {
             string text = null;
             WhenShown<TForm>(f =>
@@ -119,13 +120,13 @@ namespace RetroScan.Tests
             return () => text;
         }
 
-        private static string NewTitle()
+        internal static string NewTitle()
         {
             return "T" + Guid.NewGuid().ToString("N").Substring(0, 8);
         }
 
         /// <summary>Makes an album folder with .film files named as the program names them.</summary>
-        private static string MakeAlbum(string title, int year, params (string name, Color[] frames)[] films)
+        internal static string MakeAlbum(string title, int year, params (string name, Color[] frames)[] films)
         {
             var folder = Path.Combine(Capture, title + "." + year);
             Directory.CreateDirectory(folder);
@@ -134,14 +135,14 @@ namespace RetroScan.Tests
             return folder;
         }
 
-        private static void Remove(params string[] folders)
+        internal static void Remove(params string[] folders)
         {
             foreach (var folder in folders.Where(Directory.Exists))
                 Directory.Delete(folder, true);
         }
 
         /// <summary>Starts the main window as Program.Main does, declining the registration it asks for.</summary>
-        private static MainForm Start()
+        internal static MainForm Start()
         {
             RetroScanConfiguration.CaptureDrive = "/";
             RetroScanConfiguration.ExportDrive = "/";
@@ -152,12 +153,12 @@ namespace RetroScan.Tests
             return form;
         }
 
-        private static AlbumDisplay List(MainForm form)
+        internal static AlbumDisplay List(MainForm form)
         {
             return Get<AlbumDisplay>(form, "lbxAlbum");
         }
 
-        private static int IndexOf(MainForm form, string title)
+        internal static int IndexOf(MainForm form, string title)
         {
             var items = List(form).Items.Cast<IOwnerDrawListBoxItem>().ToList();
             return items.FindIndex(i => i.Title == title);
@@ -169,7 +170,7 @@ namespace RetroScan.Tests
             return new MouseEventArgs(button, clicks, r.X + r.Width / 2, r.Y + r.Height / 2, 0);
         }
 
-        private static void OpenAlbum(MainForm form, string title)
+        internal static void OpenAlbum(MainForm form, string title)
         {
             Call(form, "lbxAlbum_MouseDoubleClick", List(form), At(form, IndexOf(form, title), MouseButtons.Left, 2));
         }
@@ -181,7 +182,7 @@ namespace RetroScan.Tests
         }
 
         /// <summary>The colour in the middle of what the image control shows.</summary>
-        private static Color Shown(MainForm form)
+        internal static Color Shown(MainForm form)
         {
             var control = Get<ScalableImageControl>(form, "scalableImageControl");
             var bitmap = (WriteableBitmap)Get<System.Windows.Controls.Image>(control, "img").Source;
@@ -310,6 +311,259 @@ namespace RetroScan.Tests
             finally
             {
                 Remove(other, Path.Combine(Capture, a + ".1980"), Path.Combine(Capture, renamed + ".1999"));
+            }
+        }
+
+        [Fact]
+        public void EachSettingIsSavedToAndReadBackFromRetroScanXml()
+        {
+            var keys = new[] { "VideoStandard", "ExportSpeed", "HiDefResolution", "StillImageFormat", "CaptureUncompressed", "GrainReductionLevel",
+                               "HardwareTrigger", "Stabilization", "AutoExposure" };
+            var before = XElement.Load(RetroScanConfiguration.Location);
+            try
+            {
+                // The trigger options show only with a hardware trigger set (the registration, which stays refused, shows its box).
+                RetroScanConfiguration.HardwareTrigger = true;
+                RetroScanConfiguration.AutoExposure = true;
+                OnUi(() =>
+                {
+                    using (var form = Start())
+                    {
+                        Func<string> warning = null;
+                        WhenShown<SettingsForm>(f =>
+                        {
+                            Assert.Equal("/", Get<ComboBox>(f, "cbxCapture").SelectedItem);
+                            Click(f, "rbPal");
+                            Click(f, "rbOneToOne");
+                            Get<RadioButton>(f, "rb1080p").Checked = true;
+                            Get<ComboBox>(f, "cbxStillFormat").SelectedItem = "PNG";
+                            Get<RadioButton>(f, "rbGrainHeavy").Checked = true;
+                            warning = Answer<MessageForm>("btnOK");
+                            Get<CheckBox>(f, "chkUncompressed").Checked = !RetroScanConfiguration.CaptureUncompressed;
+                            Assert.False(Get<CheckBox>(f, "chkHardwareTrigger").Visible);
+                            Assert.True(Get<CheckBox>(f, "chkAutoExposure").Checked);
+                            Get<CheckBox>(f, "chkStabilization").Checked = true;
+                            Assert.False(Get<CheckBox>(f, "chkAutoExposure").Checked);
+                            Click(f, "btnOk");
+                        });
+                        Click(form, "btnSetup");
+                        Assert.NotNull(warning());
+                    }
+                });
+
+                var saved = XElement.Load(RetroScanConfiguration.Location);
+                Assert.Equal(new[] { "PAL", "1:1", "1080p", "PNG", "True", "Heavy", "True", "True", "False" },
+                             keys.Select(k => saved.Element(k).Value));
+                Assert.Equal("/", saved.Element("CaptureDrive").Value);
+
+                // And the dialog shows what is saved.
+                OnUi(() =>
+                {
+                    using (var form = Start())
+                    {
+                        WhenShown<SettingsForm>(f =>
+                        {
+                            Assert.True(Get<RadioButton>(f, "rbPal").Checked && Get<RadioButton>(f, "rbOneToOne").Checked &&
+                                        Get<RadioButton>(f, "rb1080p").Checked && Get<RadioButton>(f, "rbGrainHeavy").Checked &&
+                                        Get<CheckBox>(f, "chkUncompressed").Checked && Get<CheckBox>(f, "chkStabilization").Checked &&
+                                        !Get<CheckBox>(f, "chkAutoExposure").Checked);
+                            Assert.Equal("PNG", Get<ComboBox>(f, "cbxStillFormat").Text);
+                            Click(f, "btnCancel");
+                        });
+                        Click(form, "btnSetup");
+                    }
+                });
+            }
+            finally
+            {
+                // Back to the settings before the test (the start also sets some, such as the gamma under auto exposure).
+                foreach (var element in before.Elements())
+                {
+                    var property = typeof(RetroScanConfiguration).GetProperty(element.Name.LocalName == "HiDefResolution" ? "HighDefinitionResolution" : element.Name.LocalName);
+                    if (property != null && property.CanWrite)
+                        property.SetValue(null, Convert.ChangeType(element.Value, property.PropertyType, System.Globalization.CultureInfo.InvariantCulture));
+                }
+            }
+        }
+
+        [Fact]
+        public void ViewScrubsStepsPlaysBothWaysPlaysTheAlbumAndSnapshotsInTheChosenFormat()
+        {
+            var title = NewTitle();
+            var folder = MakeAlbum(title, 1975, ("Beach.1975-7-4.1.S3.0.film", new[] { Color.Red, Color.Lime, Color.Blue }),
+                                                ("Picnic.1975-8-1.2.S2.0.film", new[] { Color.Yellow, Color.White }));
+            var format = RetroScanConfiguration.StillImageFormat;
+            var snapshots = Path.Combine(Export, title, "Snapshots");
+            try
+            {
+                OnUi(() =>
+                {
+                    using (var form = Start())
+                    {
+                        var trackbar = Get<Control>(form, "trackbar");
+                        dynamic bar = trackbar;
+                        Func<bool> stopped = () => Get<RadioButton>(form, "rbStopPlay").Checked;
+                        OpenAlbum(form, title);
+                        SelectFilm(form, "Beach");
+                        Assert.Equal(2, (int)bar.Maximum);
+                        AssertNear(Color.Red, Shown(form));
+
+                        bar.Value = 2;
+                        AssertNear(Color.Blue, Shown(form));
+                        Click(form, "btnStepBack");
+                        Assert.Equal(1, (int)bar.Value);
+                        AssertNear(Color.Lime, Shown(form));
+                        Click(form, "btnStepForward");
+                        Assert.Equal(2, (int)bar.Value);
+
+                        Click(form, "rbPlayBackwards");
+                        Pump(() => stopped() && bar.Value == 0);
+                        AssertNear(Color.Red, Shown(form));
+                        Click(form, "rbPlayForward");
+                        Pump(() => stopped() && bar.Value == 2);
+                        AssertNear(Color.Blue, Shown(form));
+
+                        // Snapshots of the frame shown, numbered on, in the chosen format.
+                        RetroScanConfiguration.StillImageFormat = "PNG";
+                        Click(form, "btnSnapshot");
+                        Click(form, "btnSnapshot");
+                        foreach (var n in new[] { "00001", "00002" })
+                        {
+                            var bytes = File.ReadAllBytes(Path.Combine(snapshots, "Beach " + n + ".png"));
+                            Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, bytes.Take(4));
+                        }
+
+                        // Play album: at the end of a film the next one plays.
+                        Get<CheckBox>(form, "chkPlayAlbum").Checked = true;
+                        bar.Value = 0;
+                        Click(form, "rbPlayForward");
+                        Pump(() => stopped() && ((Film)List(form).SelectedItem).Title == "Picnic" && bar.Value == 1);
+                        AssertNear(Color.White, Shown(form));
+                    }
+                });
+            }
+            finally
+            {
+                RetroScanConfiguration.StillImageFormat = format;
+                Remove(folder, Path.Combine(Export, title));
+            }
+        }
+
+        [Fact]
+        public void FilmIsEditedAndDeleted()
+        {
+            var title = NewTitle();
+            var folder = MakeAlbum(title, 1975, ("Beach.1975-7-4.1.S3.0.film", new[] { Color.Red, Color.Lime, Color.Blue }));
+            try
+            {
+                OnUi(() =>
+                {
+                    using (var form = Start())
+                    {
+                        OpenAlbum(form, title);
+                        WhenShown<NewFilmForm>(f =>
+                        {
+                            Get<TextBox>(f, "tbxTitle").Text = "Sunset";
+                            Get<DateTimePicker>(f, "dtpDate").Value = new DateTime(1976, 5, 6);
+                            Get<NumericUpDown>(f, "nudReel").Value = 7;
+                            Get<TextBox>(f, "tbxDescription").Text = "At the lake";
+                            ((dynamic)Get<Control>(f, "tbrThumbnail")).Value = 2;
+                            Click(f, "btnOK");
+                        });
+                        Call(form, "lbxAlbum_MouseUp", List(form), At(form, IndexOf(form, "Beach"), MouseButtons.Right));
+                        Assert.Equal(new[] { "Sunset.1976-5-6.7.S3.2.film" }, Directory.GetFiles(folder).Select(Path.GetFileName));
+                    }
+
+                    // Read back from the capture drive by a new start: the description and the thumbnail frame.
+                    using (var form = Start())
+                    {
+                        OpenAlbum(form, title);
+                        var film = List(form).Items.Cast<Film>().Single();
+                        Assert.Equal(("Sunset", 7, 2, "At the lake"), (film.Title, film.ReelNumber, film.ThumbnailIndex, film.Description));
+                        AssertNear(Color.Blue, ((Bitmap)film.Thumbnail).GetPixel(60, 45));
+
+                        WhenShown<NewFilmForm>(f =>
+                        {
+                            Answer<YesNoForm>("btnYes");
+                            Click(f, "btnDeleteFilm");
+                        });
+                        Call(form, "lbxAlbum_MouseUp", List(form), At(form, 0, MouseButtons.Right));
+                        Assert.Empty(Directory.GetFiles(folder));
+                        Assert.Empty(List(form).Items);
+                    }
+                });
+            }
+            finally
+            {
+                Remove(folder);
+            }
+        }
+
+        /// <summary>Presses Go on the export page and waits for the progress form to say Done.</summary>
+        private static void ExportAndWait(MainForm form)
+        {
+            var sawProgress = false;
+            WhenShown<ProgressForm>(p =>
+            {
+                sawProgress = true;
+                Pump(() => p.ButtonText == "Done", 30000);
+                Assert.Equal(p.ProgressValue, ((dynamic)Get<Control>(p, "progressBar")).Maximum);
+                Click(p, "btnCancel");
+            });
+            Click(form, "btnExportGo");
+            Assert.True(sawProgress);
+        }
+
+        [Fact]
+        public void FilmAndAlbumAreExportedAsImageArchiveAndAsMovie()
+        {
+            var title = NewTitle();
+            var folder = MakeAlbum(title, 1975, ("Beach.1975-7-4.1.S3.0.film", new[] { Color.Red, Color.Lime, Color.Blue }),
+                                                ("Picnic.1975-8-1.2.S2.0.film", new[] { Color.Yellow, Color.White }));
+            var exported = Path.Combine(Export, title);
+            var standard = RetroScanConfiguration.VideoStandard;
+            var format = RetroScanConfiguration.StillImageFormat;
+            try
+            {
+                RetroScanConfiguration.VideoStandard = "NTSC";
+                RetroScanConfiguration.StillImageFormat = "JPEG";
+                OnUi(() =>
+                {
+                    using (var form = Start())
+                    {
+                        OpenAlbum(form, title);
+                        SelectFilm(form, "Beach");
+                        Click(form, "btnExport");
+                        Click(form, "rbExportSD");
+
+                        // The album as an image archive: a folder of frames for each film.
+                        Click(form, "rbExportArchive");
+                        Get<CheckBox>(form, "chkExportAlbum").Checked = true;
+                        ExportAndWait(form);
+                        Assert.Equal(new[] { "Beach_00001.jpg", "Beach_00002.jpg", "Beach_00003.jpg" },
+                                     Directory.GetFiles(Path.Combine(exported, "Beach")).Select(Path.GetFileName).OrderBy(n => n));
+                        Assert.Equal(2, Directory.GetFiles(Path.Combine(exported, "Picnic")).Length);
+                        using (var frame = new Bitmap(Path.Combine(exported, "Beach", "Beach_00003.jpg")))
+                        {
+                            Assert.Equal(new Size(720, 480), frame.Size);
+                            AssertNear(Color.Blue, frame.GetPixel(360, 240));
+                        }
+
+                        // The selected film as a movie, through the QuickTime add-in.
+                        Get<CheckBox>(form, "chkExportAlbum").Checked = false;
+                        Click(form, "rbExportMov");
+                        ExportAndWait(form);
+                        var header = File.ReadLines(Path.Combine(exported, "Beach.mov")).First();
+                        Assert.StartsWith("MOV-STANDIN width=720 height=480 bpp=24 fps=17.000 frames=0000000003", header);
+                        Assert.False(File.Exists(Path.Combine(exported, "Picnic.mov")));
+                    }
+                });
+            }
+            finally
+            {
+                RetroScanConfiguration.VideoStandard = standard;
+                RetroScanConfiguration.StillImageFormat = format;
+                Remove(folder, exported);
             }
         }
     }
