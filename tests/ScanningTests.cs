@@ -11,6 +11,12 @@ using Xunit;
 
 namespace RetroScan.Tests
 {
+    /// <summary>The camera stand-in's folder is process-wide, and scans are heavy: these tests run alone.</summary>
+    [CollectionDefinition("Camera", DisableParallelization = true)]
+    public class CameraCollection
+    {
+    }
+
     /// <summary>
     /// Scanning through the camera reader add-ins (019, 015) as the program's Host loads them, with the
     /// stand-in camera fed from a folder of frames the test writes.
