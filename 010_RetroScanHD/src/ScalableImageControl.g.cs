@@ -24,11 +24,11 @@ namespace RetroScanHD
         {
             var grid = new Grid();
             grid.Children.Add(this.img = new Image());
-            grid.Children.Add(this.diagnostic = new Label { Opacity = 0 });
-            grid.Children.Add(this.paused = new Label { Opacity = 0 });
-            grid.Children.Add(this.sprocket = new Label { Opacity = 0 });
-            grid.Children.Add(this.analysis = new Label { Opacity = 0 });
-            grid.Children.Add(this.zoom = new Label { Opacity = 0 });
+            grid.Children.Add(this.diagnostic = new Label { Content = "DIAGNOSTIC", Opacity = 0 });
+            grid.Children.Add(this.paused = new Label { Content = "PAUSED", Opacity = 0 });
+            grid.Children.Add(this.sprocket = new Label { Content = "SPROCKET", Opacity = 0 });
+            grid.Children.Add(this.analysis = new Label { Content = "ANALYSIS", Opacity = 0 });
+            grid.Children.Add(this.zoom = new Label { Content = "ZOOM", Opacity = 0 });
             grid.Children.Add(this.fps = new Label { Opacity = 0 });
             grid.Children.Add(this.calibrate = new Line { Opacity = 0 });
             grid.Children.Add(this.calibrate9 = new Line { Opacity = 0 });
