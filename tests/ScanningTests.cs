@@ -187,5 +187,31 @@ namespace RetroScan.Tests
                 reader.Close();
             }
         }
+
+        [Fact]
+        public void CalibrationOverlayShowsTheGuide()
+        {
+            MainProgramTests.OnUi(() =>
+            {
+                using (var form = MainProgramTests.Start())
+                {
+                    var host = MainProgramTests.Get<System.Windows.Forms.Control>(form, "ehostImage");
+                    var calibrateMode = typeof(MainForm).GetProperty("CalibrateMode", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+                    Func<int> guide = () =>
+                    {
+                        using (var shot = new Bitmap(host.Width, host.Height))
+                        {
+                            host.DrawToBitmap(shot, new Rectangle(Point.Empty, host.Size));
+                            return shot.GetPixel(host.Width / 4, host.Height / 2).ToArgb();
+                        }
+                    };
+
+                    calibrateMode.SetValue(form, true);
+                    Assert.Equal(Color.Red.ToArgb(), guide());
+                    calibrateMode.SetValue(form, false);
+                    Assert.NotEqual(Color.Red.ToArgb(), guide());
+                }
+            });
+        }
     }
 }

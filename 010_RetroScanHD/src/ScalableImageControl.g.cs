@@ -30,12 +30,12 @@ namespace RetroScanHD
             grid.Children.Add(this.analysis = new Label { Content = "ANALYSIS", Opacity = 0 });
             grid.Children.Add(this.zoom = new Label { Content = "ZOOM", Opacity = 0 });
             grid.Children.Add(this.fps = new Label { Opacity = 0 });
-            grid.Children.Add(this.calibrate = new Line { Opacity = 0 });
-            grid.Children.Add(this.calibrate9 = new Line { Opacity = 0 });
-            grid.Children.Add(this.TriggerCalibrateS8 = new Rectangle { Opacity = 0 });
-            grid.Children.Add(this.TriggerCalibrateR8 = new Rectangle { Opacity = 0 });
-            grid.Children.Add(this.TriggerCalibrate16 = new Rectangle { Opacity = 0 });
-            grid.Children.Add(this.TriggerCalibrate09 = new Rectangle { Opacity = 0 });
+            grid.Children.Add(this.calibrate = new Line { X1 = 0, Y1 = 270, X2 = 810, Y2 = 270, Stroke = System.Windows.Media.Brushes.Red, StrokeThickness = 2, Opacity = 0 });
+            grid.Children.Add(this.calibrate9 = new Line { X1 = 405, Y1 = 0, X2 = 405, Y2 = 540, Stroke = System.Windows.Media.Brushes.Red, StrokeThickness = 2, Opacity = 0 });
+            grid.Children.Add(this.TriggerCalibrateS8 = new Rectangle { Width = 691, Height = 480, Stroke = System.Windows.Media.Brushes.Red, StrokeThickness = 2, Opacity = 0 });
+            grid.Children.Add(this.TriggerCalibrateR8 = new Rectangle { Width = 653, Height = 480, Stroke = System.Windows.Media.Brushes.Red, StrokeThickness = 2, Opacity = 0 });
+            grid.Children.Add(this.TriggerCalibrate16 = new Rectangle { Width = 658, Height = 480, Stroke = System.Windows.Media.Brushes.Red, StrokeThickness = 2, Opacity = 0 });
+            grid.Children.Add(this.TriggerCalibrate09 = new Rectangle { Width = 629, Height = 480, Stroke = System.Windows.Media.Brushes.Red, StrokeThickness = 2, Opacity = 0 });
             this.Content = grid;
         }
     }

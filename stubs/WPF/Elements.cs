@@ -46,6 +46,9 @@ namespace System.Windows
 
     public class FrameworkElement : UIElement
     {
+        public double Width { get; set; } = double.NaN;
+
+        public double Height { get; set; } = double.NaN;
     }
 
     public class UIElementCollection : Collection<UIElement>
@@ -141,13 +144,41 @@ namespace System.Windows.Shapes
 {
     public class Shape : FrameworkElement
     {
+        public System.Windows.Media.Brush Stroke { get; set; }
+
+        public double StrokeThickness { get; set; } = 1;
     }
 
     public class Line : Shape
     {
+        public double X1 { get; set; }
+
+        public double Y1 { get; set; }
+
+        public double X2 { get; set; }
+
+        public double Y2 { get; set; }
     }
 
     public class Rectangle : Shape
     {
+    }
+}
+
+namespace System.Windows.Media
+{
+    public abstract class Brush
+    {
+        // The colour the ElementHost stand-in draws with.
+        public System.Drawing.Color DrawingColor { get; internal set; }
+    }
+
+    public sealed class SolidColorBrush : Brush
+    {
+    }
+
+    public static class Brushes
+    {
+        public static SolidColorBrush Red { get; } = new SolidColorBrush { DrawingColor = System.Drawing.Color.Red };
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for WPF's ElementHost (WindowsFormsIntegration), which Mono lacks: a Windows Forms control that
-// draws its WPF child's image (scaled to fit) and the text of its visible labels, and repaints when the child changes.
+// draws its WPF child's image (scaled to fit), its visible lines and rectangles and the text of its visible labels, and repaints when the child changes.
 namespace System.Windows.Forms.Integration
 {
     using System.Drawing;
@@ -62,6 +62,17 @@ namespace System.Windows.Forms.Integration
                 {
                     g.DrawString(label.Content.ToString(), this.Font, Brushes.Yellow, 4, labelY);
                     labelY += this.Font.Height;
+                }
+            }
+            else if (element is System.Windows.Shapes.Shape shape && shape.Stroke != null)
+            {
+                // A shape sits in the host's own coordinates; a sized one is centred, as in a Grid cell.
+                using (var pen = new Pen(shape.Stroke.DrawingColor, (float)shape.StrokeThickness))
+                {
+                    if (shape is System.Windows.Shapes.Line line)
+                        g.DrawLine(pen, (float)line.X1, (float)line.Y1, (float)line.X2, (float)line.Y2);
+                    else
+                        g.DrawRectangle(pen, (float)(this.ClientSize.Width - shape.Width) / 2, (float)(this.ClientSize.Height - shape.Height) / 2, (float)shape.Width, (float)shape.Height);
                 }
             }
             else if (element is ContentControl control)
