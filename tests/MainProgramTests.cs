@@ -28,7 +28,22 @@ namespace RetroScan.Tests
         private static readonly string Capture = Path.Combine("/", "RetroScan Capture");
         private static readonly string Export = Path.Combine("/", "RetroScan Export");
 
+        /// <summary>Each test starts as the program does: RetroScan.xml is deployed before a setting is read.</summary>
+        public MainProgramTests()
+        {
+            DeploySettings();
+        }
+
         #region helpers
+
+        /// <summary>
+        /// Writes RetroScan.xml where the settings live, as MainForm's constructor does before it reads one
+        /// (a new machine has none; the settings' static initializer reads the file once).
+        /// </summary>
+        internal static void DeploySettings()
+        {
+            typeof(MainForm).GetMethod("DeployConfigurationFile", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
+        }
 
         /// <summary>The one UI thread of the test run (Mono's WinForms posts to the first UI thread it saw).</summary>
         private static readonly BlockingCollection<Action> UiWork = StartUiThread();

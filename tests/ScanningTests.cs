@@ -27,6 +27,11 @@ namespace RetroScan.Tests
         private static readonly Color Red = Color.FromArgb(200, 30, 30);
         private static readonly Color Blue = Color.FromArgb(30, 30, 200);
 
+        public ScanningTests()
+        {
+            MainProgramTests.DeploySettings();
+        }
+
         /// <summary>
         /// Writes Super 8 camera frames (1296x964) to a new folder and points the stand-in camera at it.
         /// A frame with a hole has its white sprocket hole at x 1100..1260, y 400..579 and its picture at
