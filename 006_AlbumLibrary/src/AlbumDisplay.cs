@@ -128,6 +128,7 @@ namespace AlbumLibrary
             BackColor     = Color.Black;
             BorderStyle   = BorderStyle.None;
             DrawMode      = DrawMode.OwnerDrawVariable;
+            IntegralHeight = false; // Mono would cut the height to whole ItemHeights (set in OnMeasureItem); Windows ignores it here.
             activeAlbum   = string.Empty;
             sortMethod    = SortType.TitleAscending;
         }
@@ -152,6 +153,9 @@ namespace AlbumLibrary
             Size itemSize = iItem.MeasureItem(properArguments, this.ClientRectangle.Width);            
             properArguments.ItemWidth  = itemSize.Width;
             properArguments.ItemHeight = itemSize.Height;
+
+            // Mono's ListBox scrolls by pages of (height / ItemHeight) items: keep ItemHeight the tallest item's height.
+            ItemHeight = Math.Max(ItemHeight, Math.Min(itemSize.Height, 255));
         }
 
         /// <summary>
@@ -224,6 +228,7 @@ namespace AlbumLibrary
             string selectedAlbum = (null != SelectedItem) ? ((IOwnerDrawListBoxItem)SelectedItem).Title : null;
 
             Items.Clear();
+            ItemHeight = 1; // Grows to the tallest item again as the new items are measured.
             
             // Add the album or the films to the list.
             if ((string.IsNullOrWhiteSpace(activeAlbum)) || (!library.HasAlbum(activeAlbum)))
