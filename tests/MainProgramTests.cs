@@ -315,6 +315,30 @@ namespace RetroScan.Tests
         }
 
         [Fact]
+        public void TheListScrollsToItsLastAlbum()
+        {
+            var folders = Enumerable.Range(0, 6).Select(i => MakeAlbum(NewTitle(), 1970 + i)).ToArray();
+            try
+            {
+                OnUi(() =>
+                {
+                    using (var form = Start())
+                    {
+                        var list = List(form);
+                        list.SelectedIndex = list.Items.Count - 1;
+                        Application.DoEvents();
+                        var r = list.GetItemRectangle(list.Items.Count - 1);
+                        Assert.True(list.TopIndex > 0 && r.Top >= 0 && r.Bottom <= list.ClientSize.Height, r + " " + list.ClientSize);
+                    }
+                });
+            }
+            finally
+            {
+                Remove(folders);
+            }
+        }
+
+        [Fact]
         public void EachSettingIsSavedToAndReadBackFromRetroScanXml()
         {
             var keys = new[] { "VideoStandard", "ExportSpeed", "HiDefResolution", "StillImageFormat", "CaptureUncompressed", "GrainReductionLevel",
