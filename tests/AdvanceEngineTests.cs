@@ -204,6 +204,22 @@ namespace RetroScan.Tests
         }
 
         [Fact]
+        public void Scanner_ConnectsItsCamerasAgain_AfterADisconnect()
+        {
+            MainProgramTests.OnUi(() =>
+            {
+                var scanner = Scanner();
+                Assert.True(scanner.Disconnect());
+                Assert.True(scanner.Connect());
+                Assert.True(scanner.IsConnected());
+                var scan = (AdvanceScan)plugin.CreateScan(Path.Combine(dir, "scan"));
+                Assert.True(scanner.PreScan());
+                Assert.True(scanner.Scan(scan));
+                Assert.True(scanner.PostScan());
+            });
+        }
+
+        [Fact]
         public void Scanner_CalibratesFromLensImages_ThenExportsAndImportsBack()
         {
             MainProgramTests.OnUi(() =>
