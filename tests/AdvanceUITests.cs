@@ -209,6 +209,14 @@ namespace RetroScan.Tests
         }
 
         [Fact]
+        public void LiveControl_NamesAWIACameraByItsDevice()
+        {
+            Scanner("W", "WIA:wia");
+            var panel = All(Show(ui.createLiveCtrl("W"))).OfType<CameraPanel>().First(p => p.cameraID == 0);
+            Assert.Equal("WIA still camera (WIA:wia)", panel.Controls.OfType<Bar>().First().Items[0].Text);
+        }
+
+        [Fact]
         public void CameraSettings_ShowTheCamerasValuesAndSetAChangedOne()
         {
             // Canon

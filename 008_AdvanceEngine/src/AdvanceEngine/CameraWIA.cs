@@ -19,6 +19,7 @@ namespace AdvanceEngine
 
         WiaDevice device;
         bool videoRunning;
+        string modelName = Make;
         internal Dictionary<string, uint> m_UsableApertureLookup = new Dictionary<string, uint>();
         internal Dictionary<string, uint> m_UsableShutterSpeedLookup = new Dictionary<string, uint>();
 
@@ -32,7 +33,7 @@ namespace AdvanceEngine
         }
 
         internal override string makeName { get { return Make; } }
-        internal override string model { get { return "WIA"; } }
+        internal override string model { get { return modelName; } }
 
         internal override bool Connect()
         {
@@ -42,6 +43,7 @@ namespace AdvanceEngine
             try
             {
                 device = info.Connect();
+                modelName = info.Name;
                 m_UsableApertureLookup = device.ApertureValues.ToDictionary(v => "f/" + (v / 100.0).ToString("0.#", CultureInfo.InvariantCulture), v => v);
                 m_UsableShutterSpeedLookup = device.ExposureTimeValues.ToDictionary(v => "1/" + Math.Round(10000.0 / v).ToString(CultureInfo.InvariantCulture), v => v);
                 using (var img = device.TakePicture())
