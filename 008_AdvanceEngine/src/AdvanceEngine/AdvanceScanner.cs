@@ -535,7 +535,7 @@ namespace AdvanceEngine
             var camera = cameras[camID];
             if (camera != null)
             {
-                if (camera.cameraID == name && camera.IsConnected()) return true;
+                if (camera.cameraID == name) return camera.IsConnected() || camera.Connect();
                 camera.Disconnect();
                 cameraIDs[camID] = null;
                 cameras[camID] = null;
