@@ -40,7 +40,6 @@ namespace RetroScan.Tests
 
         public void Dispose()
         {
-            foreach (var f in Application.OpenForms.Cast<Form>().ToList()) f.Dispose();
             plugin.Exit();
             ScannerManager.scannerList.Clear();
             foreach (var v in new[] { "FLYCAPTURE_FRAMES", "CANON_FRAMES", "WIA_FRAMES" })
@@ -214,6 +213,23 @@ namespace RetroScan.Tests
             Scanner("W", "WIA:wia");
             var panel = All(Show(ui.createLiveCtrl("W"))).OfType<CameraPanel>().First(p => p.cameraID == 0);
             Assert.Equal("WIA still camera (WIA:wia)", panel.Controls.OfType<Bar>().First().Items[0].Text);
+        }
+
+        [Fact]
+        public void ScannerSettings_AppliedValueIsOnTheCameras_AfterDisconnectAndConnect()
+        {
+            var scanner = Scanner("P", "PTGrey:0", "PTGrey:1");
+            var live = Show(ui.createLiveCtrl("P"));
+            All(live).OfType<Bar>().First(b => b.Parent == live).Items.Cast<ToolStripItem>().Last().PerformClick();
+            Application.DoEvents();
+            var form = Application.OpenForms.OfType<PTGreyScannerSettings>().Single();
+            Find<SpinEdit>(form, "spinEditShutterTime").Value = 25;
+            Find<SimpleButton>(form, "buttonApply").PerformClick();
+
+            Assert.True(scanner.Disconnect());
+            Assert.True(scanner.Connect());
+            Assert.Equal(25.0, scanner.cameras[0].exposureTime, 2);
+            Assert.Equal(25.0, scanner.cameras[1].exposureTime, 2);
         }
 
         [Fact]

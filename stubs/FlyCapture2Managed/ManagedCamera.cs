@@ -4,11 +4,13 @@
 // 24-bit BGR. With no variable, no folder or no image in it there is no camera; a folder that
 // goes away while connected is a lost camera. A frame is served per software trigger (register
 // 0x62C) to RetrieveBuffer, or, after StartCapture(callback), one per image event. The camera's data
-// flash is the file .dataflash in its folder.
+// flash is the file .dataflash in its folder. A camera comes up connected with its default settings
+// (properties); those saved to a memory channel are kept in the file .channelN of its folder.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -89,6 +91,7 @@ namespace FlyCapture2Managed
             }
             _folder = guid.Folder;
             _next = 0;
+            _properties.Clear();
         }
 
         public void Disconnect()
@@ -185,6 +188,31 @@ namespace FlyCapture2Managed
         private string FlashFile
         {
             get { return Path.Combine(_folder, ".dataflash"); }
+        }
+
+        /// <summary>Saves the camera's properties to a memory channel, a line each in the file .channelN of its folder.</summary>
+        public void SaveToMemoryChannel(uint channel)
+        {
+            ThrowIfLost();
+            File.WriteAllLines(Path.Combine(_folder, ".channel" + channel), _properties.Values.Select(p => string.Join(" ", p.type, p.present, p.absControl,
+                p.onOff, p.autoManualMode, p.absValue.ToString("R", CultureInfo.InvariantCulture), p.valueA, p.valueB)));
+        }
+
+        /// <summary>Sets the properties saved to a memory channel; a channel never saved changes nothing.</summary>
+        public void RestoreFromMemoryChannel(uint channel)
+        {
+            ThrowIfLost();
+            var file = Path.Combine(_folder, ".channel" + channel);
+            if (!File.Exists(file))
+            {
+                return;
+            }
+            foreach (var w in File.ReadAllLines(file).Select(l => l.Split(' ')))
+            {
+                SetProperty(new CameraProperty((PropertyType) Enum.Parse(typeof(PropertyType), w[0])) {present = bool.Parse(w[1]), absControl = bool.Parse(w[2]),
+                    onOff = bool.Parse(w[3]), autoManualMode = bool.Parse(w[4]), absValue = float.Parse(w[5], CultureInfo.InvariantCulture),
+                    valueA = uint.Parse(w[6]), valueB = uint.Parse(w[7])});
+            }
         }
 
         public EmbeddedImageInfo GetEmbeddedImageInfo()

@@ -61,6 +61,7 @@ namespace AdvanceEngine
                 var info = camera.GetCameraInfo();
                 modelName = info.modelName;
                 isColor = info.isColorCamera;
+                camera.RestoreFromMemoryChannel((uint)Settings.Default.Cameras_PointGrey_SettingsChannel);
 
                 // the resolution is that of the frames the camera delivers
                 camera.SetTriggerMode(new TriggerMode { onOff = false });
@@ -259,6 +260,22 @@ namespace AdvanceEngine
             var o = other as CameraPTGrey;
             uint red, blue;
             if (o != null && o.isColor) PTGreyHelper.SetWhiteBalance(o, PTGreyHelper.GetWhiteBalance(this, out red, out blue));
+        }
+
+        /// <summary>
+        /// Saves the camera's settings to its memory channel, from which Connect brings them back.
+        /// </summary>
+        internal override bool SaveSettings()
+        {
+            try
+            {
+                camera.SaveToMemoryChannel((uint)Settings.Default.Cameras_PointGrey_SettingsChannel);
+                return true;
+            }
+            catch (FC2Exception)
+            {
+                return false;
+            }
         }
 
         #endregion
