@@ -40,6 +40,7 @@ namespace RetroScan.Tests
 
         public void Dispose()
         {
+            foreach (var f in Application.OpenForms.Cast<Form>().ToList()) f.Dispose();
             plugin.Exit();
             ScannerManager.scannerList.Clear();
             foreach (var v in new[] { "FLYCAPTURE_FRAMES", "CANON_FRAMES", "WIA_FRAMES" })
