@@ -60,9 +60,7 @@ namespace RetroScan.Tests
         [Fact]
         public void DescriptionIsKeptInTheLibraryZip()
         {
-            // The program makes the library's folder at its start; here, the folder AlbumPhysical names.
-            var library = (string)typeof(AlbumPhysical).GetField("FilmDescriptionFile", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-            Directory.CreateDirectory(Path.GetDirectoryName(library));
+            MainProgramTests.DeploySettings();
             var folder = NewAlbumFolder("Described" + Guid.NewGuid().ToString("N").Substring(0, 8) + ".1980");
             var file = FilmFileTests.WriteFilm(Path.Combine(folder, "Party.1980-1-2.1.S72.0.film"), Color.Green);
             var physical = new AlbumPhysical();

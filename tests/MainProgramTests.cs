@@ -38,11 +38,14 @@ namespace RetroScan.Tests
 
         /// <summary>
         /// Writes RetroScan.xml where the settings live, as MainForm's constructor does before it reads one
-        /// (a new machine has none; the settings' static initializer reads the file once).
+        /// (a new machine has none; the settings' static initializer reads the file once), and so makes the folder
+        /// of Films.library, which lies beside it in the program (under the test host AlbumPhysical names another).
         /// </summary>
         internal static void DeploySettings()
         {
             typeof(MainForm).GetMethod("DeployConfigurationFile", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
+            var library = (string)typeof(AlbumPhysical).GetField("FilmDescriptionFile", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            Directory.CreateDirectory(Path.GetDirectoryName(library));
         }
 
         /// <summary>The one UI thread of the test run (Mono's WinForms posts to the first UI thread it saw).</summary>
@@ -327,6 +330,19 @@ namespace RetroScan.Tests
             {
                 Remove(other, Path.Combine(Capture, a + ".1980"), Path.Combine(Capture, renamed + ".1999"));
             }
+        }
+
+        [Fact]
+        public void HiddenSortByReelButtonTakesNoClickWhileAlbumsAreListed()
+        {
+            OnUi(() =>
+            {
+                using (var form = Start())
+                {
+                    Call(Get<Control>(form, "rbSortNumber"), "OnClick", EventArgs.Empty);
+                    Assert.False(Get<RadioButton>(form, "rbSortNumber").Checked);
+                }
+            });
         }
 
         [Fact]

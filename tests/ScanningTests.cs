@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using Common;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using HostViews;
 using RetroScanHD;
@@ -190,6 +191,110 @@ namespace RetroScan.Tests
                     AssertPicture(Red, frame, frame.Size, 400, 640);
                 }
                 reader.Close();
+            }
+        }
+
+        /// <summary>Clicks a control of the main window as a user does (its OnClick, where the program's checks are).</summary>
+        private static void Press(MainForm form, string name)
+        {
+            MainProgramTests.Call(MainProgramTests.Get<System.Windows.Forms.Control>(form, name), "OnClick", EventArgs.Empty);
+        }
+
+        /// <summary>
+        /// A Super 16 scan is stored by STOP under a name its album reads as Super 16 (the letter U), the name it keeps
+        /// when the computer shuts down after the scan instead of the film being named.
+        /// </summary>
+        [Fact]
+        public void Super16ScanIsKeptInItsAlbum()
+        {
+            CameraFrames((Color.Green, false), (Red, true));
+            var title = MainProgramTests.NewTitle();
+            var folder = MainProgramTests.MakeAlbum(title, 1975);
+            var filmType = RetroScanConfiguration.FilmType;
+            try
+            {
+                MainProgramTests.OnUi(() =>
+                {
+                    using (var form = MainProgramTests.Start())
+                    {
+                        MainProgramTests.OpenAlbum(form, title);
+                        MainProgramTests.Get<System.Windows.Forms.ComboBox>(form, "cbxFilmType").SelectedIndex = 3; // Super 16
+                        Press(form, "chkCalibrate"); // every camera frame is taken, whatever holes it shows
+                        Press(form, "rbStart");
+                        MainProgramTests.Pump(() => int.Parse(MainProgramTests.Get<System.Windows.Forms.Label>(form, "labelFramesValue").Text) >= 2);
+                        string stored = null;
+                        var frames = 0;
+                        MainProgramTests.WhenShown<NewFilmForm>(f =>
+                        {
+                            stored = Path.GetFileName(Directory.GetFiles(folder).Single());
+                            try
+                            {
+                                using (var film = new AlbumLibrary.AlbumPhysical().GetFilmFromPhysical(Path.Combine(folder, stored)))
+                                    frames = film.SuperFrames;
+                            }
+                            finally
+                            {
+                                MainProgramTests.Click(f, "btnOK");
+                            }
+                        });
+                        Press(form, "rbStop");
+                        Assert.True(frames >= 2, stored);
+                    }
+                });
+            }
+            finally
+            {
+                RetroScanConfiguration.FilmType = filmType;
+                MainProgramTests.Remove(folder);
+            }
+        }
+
+        /// <summary>
+        /// START clicked while Setup is being switched off (the click handled while the program waits for the setup
+        /// pipeline to let go of the camera) is refused, as a second Setup click is: a capture started then found
+        /// the camera still taken, wrote no film, and STOP then ended the program.
+        /// </summary>
+        [Fact]
+        public void StartIsRefusedWhileSetupIsStopping()
+        {
+            CameraFrames((Color.Green, false), (Red, true));
+            var title = MainProgramTests.NewTitle();
+            var folder = MainProgramTests.MakeAlbum(title, 1975);
+            try
+            {
+                MainProgramTests.OnUi(() =>
+                {
+                    using (var form = MainProgramTests.Start())
+                    using (var dismiss = new System.Windows.Forms.Timer { Interval = 50 })
+                    {
+                        // Without the mend the refused job runs on: close the dialogs it shows so the test ends.
+                        dismiss.Tick += (s, e) =>
+                        {
+                            foreach (var f in System.Windows.Forms.Application.OpenForms.OfType<System.Windows.Forms.Form>().Where(f => f is MessageForm || f is NewFilmForm).ToList())
+                                f.Close();
+                        };
+                        dismiss.Start();
+                        MainProgramTests.OpenAlbum(form, title);
+                        Action<string> click = name => Press(form, name);
+                        var start = MainProgramTests.Get<System.Windows.Forms.RadioButton>(form, "rbStart");
+
+                        click("chkSetup");
+                        MainProgramTests.Pump(() => MainProgramTests.Get<System.Windows.Forms.Label>(form, "labelFramesValue").Text != "0");
+                        Thread.Sleep(300); // a frame now waits to be shown, so switching Setup off waits for the setup pipeline
+                        bool? started = null;
+                        form.BeginInvoke(new Action(() => { click("rbStart"); started = start.Checked; }));
+                        click("chkSetup");
+                        MainProgramTests.Pump(() => started != null);
+
+                        Assert.False(started);
+                        if (start.Checked)
+                            click("rbStop");
+                    }
+                });
+            }
+            finally
+            {
+                MainProgramTests.Remove(folder);
             }
         }
 

@@ -999,7 +999,7 @@ namespace RetroScanHD
         /// if not.</returns>
         private bool AllowCheckScanStart()
         {
-            bool allowCheck = !this.chkSetup.Checked &&
+            bool allowCheck = !this.chkSetup.Checked && this.doingSetup == 0 &&
                 this.ShowAlbumClose && this.rbStop.Checked;
             if (this.ZoomMode)
             {
@@ -2641,6 +2641,10 @@ namespace RetroScanHD
             else if (sixteens != 0)
             {
                 nugType = "X";
+            }
+            else if (supers != 0)
+            {
+                nugType = "U";
             }
             else if (nines != 0)
             {

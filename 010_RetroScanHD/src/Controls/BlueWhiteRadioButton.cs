@@ -131,7 +131,7 @@ namespace RetroScanHD.Controls
 
         protected override void OnClick(EventArgs e)
         {
-            if (AllowCheck != null && !AllowCheck())
+            if ((AllowCheck != null && !AllowCheck()) || (AllowVisible != null && !AllowVisible()))
                 return;
 
             base.OnClick(e);
