@@ -88,18 +88,8 @@ namespace RetroScanHD
                 Size = new Size(560, 30),
                 Minimum = 0,
             };
-            this.btnCancel = new Button
-            {
-                Text = "Cancel",
-                DialogResult = DialogResult.Cancel,
-                FlatStyle = FlatStyle.Flat,
-                ForeColor = Color.FromArgb(88, 76, 220),
-                Location = new Point(220, 180),
-                Size = new Size(160, 50),
-            };
-            this.btnCancel.FlatAppearance.BorderSize = 0;
-            this.btnCancel.FlatAppearance.MouseDownBackColor = Color.FromArgb(88, 76, 220);
-            this.btnCancel.FlatAppearance.MouseOverBackColor = Color.Black;
+            this.btnCancel = YesNoForm.MakeButton("Cancel", DialogResult.Cancel, new Point(220, 180), 160);
+            this.btnCancel.ForeColor = Color.FromArgb(88, 76, 220);
             this.SuspendLayout();
             this.ClientSize = new Size(600, 250);
             this.Controls.Add(this.lblExporting);

@@ -61,30 +61,9 @@ namespace RetroScanHD
                 Text = "This copy of RetroScan is not registered.",
                 TextAlign = ContentAlignment.MiddleCenter,
             };
-            this.btnBrowse = new Button
-            {
-                Text = "Browse...",
-                FlatStyle = FlatStyle.Flat,
-                ForeColor = Color.White,
-                Location = new Point(110, 160),
-                Size = new Size(180, 50),
-            };
+            this.btnBrowse = YesNoForm.MakeButton("Browse...", DialogResult.None, new Point(110, 160), 180);
             this.btnBrowse.Click += this.btnBrowse_Click;
-            this.btnContinue = new Button
-            {
-                Text = "Continue",
-                DialogResult = DialogResult.Cancel,
-                FlatStyle = FlatStyle.Flat,
-                ForeColor = Color.White,
-                Location = new Point(310, 160),
-                Size = new Size(180, 50),
-            };
-            foreach (var button in new[] { this.btnBrowse, this.btnContinue })
-            {
-                button.FlatAppearance.BorderSize = 0;
-                button.FlatAppearance.MouseDownBackColor = Color.FromArgb(88, 76, 220);
-                button.FlatAppearance.MouseOverBackColor = Color.Black;
-            }
+            this.btnContinue = YesNoForm.MakeButton("Continue", DialogResult.Cancel, new Point(310, 160), 180);
 
             this.SuspendLayout();
             this.ClientSize = new Size(600, 230);

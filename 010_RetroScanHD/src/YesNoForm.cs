@@ -25,7 +25,8 @@ namespace RetroScanHD
             InitializeComponent();
         }
 
-        private static Button MakeButton(string text, DialogResult result, Point location)
+        /// <summary>A flat button of the program's dialogs: white text, no border, blue when pressed.</summary>
+        internal static Button MakeButton(string text, DialogResult result, Point location, int width = 120)
         {
             var button = new Button
             {
@@ -34,7 +35,7 @@ namespace RetroScanHD
                 FlatStyle = FlatStyle.Flat,
                 ForeColor = Color.White,
                 Location = location,
-                Size = new Size(120, 50),
+                Size = new Size(width, 50),
             };
             button.FlatAppearance.BorderSize = 0;
             button.FlatAppearance.MouseDownBackColor = Color.FromArgb(88, 76, 220);
