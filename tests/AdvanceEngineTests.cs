@@ -220,6 +220,29 @@ namespace RetroScan.Tests
         }
 
         [Fact]
+        public void Scanner_LoadedAgain_HasTheWhiteBalanceSavedToTheCamera()
+        {
+            MainProgramTests.OnUi(() =>
+            {
+                var scanner = Scanner();
+                var camera = (CameraPTGrey)scanner.camera1;
+                PTGreyHelper.SetWhiteBalance(camera, 440, 1023);
+                Assert.True(camera.SaveSettings());
+                Assert.True(scanner.Disconnect());
+                plugin.Exit();
+                ScannerManager.scannerList.Clear();
+
+                var loaded = new AdvanceScanner("S1", Path.Combine(dir, "S1"));
+                ScannerManager.scannerList.Add(loaded);
+                Assert.True(loaded.Load());
+                Assert.True(loaded.Connect());
+                uint red, blue;
+                Assert.Equal(loaded.cameraWhiteBalance[0], PTGreyHelper.GetWhiteBalance((CameraPTGrey)loaded.camera1, out red, out blue));
+                Assert.Equal(new[] { 440u, 1023u }, new[] { red, blue });
+            });
+        }
+
+        [Fact]
         public void Scanner_CalibratesFromLensImages_ThenExportsAndImportsBack()
         {
             MainProgramTests.OnUi(() =>

@@ -123,7 +123,7 @@ namespace AdvanceEngine
         }
 
         /// <summary>
-        /// Sets the camera's white balance from the stored value; with none stored (0), stores the camera's.
+        /// Stores the camera's white balance (for a PT Grey camera, the one Connect brought back from its memory channel) as the scanner's value.
         /// </summary>
         internal virtual void UpdateWhiteBalance(ref uint whiteBalance) { }
 

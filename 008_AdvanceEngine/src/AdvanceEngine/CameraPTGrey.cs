@@ -240,10 +240,7 @@ namespace AdvanceEngine
         {
             if (!isColor) return;
             uint red, blue;
-            if (whiteBalance == 0)
-                whiteBalance = PTGreyHelper.GetWhiteBalance(this, out red, out blue);
-            else
-                PTGreyHelper.SetWhiteBalance(this, whiteBalance);
+            whiteBalance = PTGreyHelper.GetWhiteBalance(this, out red, out blue);
         }
 
         internal override bool AreSettingsEqual(Camera other)
