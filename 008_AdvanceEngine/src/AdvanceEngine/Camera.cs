@@ -52,9 +52,14 @@ namespace AdvanceEngine
         #region Video
 
         internal virtual bool SupportsVideo() { return true; }
+        protected bool videoRunning;
         internal abstract bool StartVideo();
-        internal abstract bool StopVideo();
-        internal abstract bool IsVideoRunning();
+        internal virtual bool StopVideo()
+        {
+            videoRunning = false;
+            return true;
+        }
+        internal bool IsVideoRunning() { return videoRunning; }
         internal abstract bool CaptureVideoImage(ref Bitmap bmp);
 
         #endregion

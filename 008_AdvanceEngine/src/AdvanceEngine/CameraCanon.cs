@@ -26,7 +26,6 @@ namespace AdvanceEngine
         internal IntPtr camera = IntPtr.Zero;
         internal CanonProperties properties = new CanonProperties();
         readonly int index;
-        bool videoRunning;
         string modelName = Make;
 
         internal CameraCanon(string _cameraID) : base(_cameraID)
@@ -146,17 +145,6 @@ namespace AdvanceEngine
         internal override bool StartVideo()
         {
             videoRunning = IsConnected() && Settings.Default.Cameras_Canon_EnableLiveView;
-            return videoRunning;
-        }
-
-        internal override bool StopVideo()
-        {
-            videoRunning = false;
-            return true;
-        }
-
-        internal override bool IsVideoRunning()
-        {
             return videoRunning;
         }
 

@@ -24,7 +24,6 @@ namespace AdvanceEngine
 
         internal ManagedCamera camera = new ManagedCamera();
         readonly uint index;
-        bool videoRunning;
         bool videoBeforeScan;
         string modelName = Make;
         bool isColor;
@@ -146,11 +145,6 @@ namespace AdvanceEngine
             {
                 return false;
             }
-        }
-
-        internal override bool IsVideoRunning()
-        {
-            return videoRunning;
         }
 
         internal override bool CaptureVideoImage(ref Bitmap bmp)

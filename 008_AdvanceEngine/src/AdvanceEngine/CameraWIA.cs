@@ -18,7 +18,6 @@ namespace AdvanceEngine
         internal const string Make = "WIA";
 
         WiaDevice device;
-        bool videoRunning;
         string modelName = Make;
         internal Dictionary<string, uint> m_UsableApertureLookup = new Dictionary<string, uint>();
         internal Dictionary<string, uint> m_UsableShutterSpeedLookup = new Dictionary<string, uint>();
@@ -76,17 +75,6 @@ namespace AdvanceEngine
         internal override bool StartVideo()
         {
             videoRunning = IsConnected();
-            return videoRunning;
-        }
-
-        internal override bool StopVideo()
-        {
-            videoRunning = false;
-            return true;
-        }
-
-        internal override bool IsVideoRunning()
-        {
             return videoRunning;
         }
 
