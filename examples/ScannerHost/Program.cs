@@ -52,7 +52,7 @@ namespace ScannerHost
                 Thread.Sleep(int.Parse(a[0]));
                 return true;
             });
-            LoadPlugins();
+            plugins.AddRange(LoadPlugins<Plugin>());
             foreach (var t in typeof(Program).Assembly.GetTypes().Where(t => t.Name.EndsWith("Commands")))
                 t.GetMethod("Register", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke(null, null);
 
@@ -127,11 +127,11 @@ namespace ScannerHost
             return words.ToArray();
         }
 
-        /// <summary>Loads the plug-ins as the host does: every Plugin type of the assemblies beside the host.</summary>
-        private static void LoadPlugins()
+        /// <summary>Loads the plug-ins as the host does: one of every T type of the assemblies beside the host.</summary>
+        internal static List<T> LoadPlugins<T>()
         {
-            var dir = AppDomain.CurrentDomain.BaseDirectory;
-            foreach (var file in Directory.GetFiles(dir, "*.dll"))
+            var found = new List<T>();
+            foreach (var file in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "*.dll"))
             {
                 Type[] types;
                 try
@@ -142,9 +142,10 @@ namespace ScannerHost
                 {
                     continue;
                 }
-                foreach (var t in types.Where(t => typeof(Plugin).IsAssignableFrom(t) && !t.IsAbstract))
-                    plugins.Add((Plugin)Activator.CreateInstance(t));
+                foreach (var t in types.Where(t => typeof(T).IsAssignableFrom(t) && !t.IsAbstract))
+                    found.Add((T)Activator.CreateInstance(t));
             }
+            return found;
         }
     }
 }

@@ -5,9 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Configuration;
 using System.Globalization;
-using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Threading.Tasks;
 using PluginRotaryInterface;
 
@@ -20,20 +18,7 @@ namespace ScannerHost
 
         public static void Register()
         {
-            foreach (var file in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "*.dll"))
-            {
-                Type[] types;
-                try
-                {
-                    types = Assembly.LoadFrom(file).GetTypes();
-                }
-                catch (Exception)
-                {
-                    continue;
-                }
-                foreach (var t in types.Where(t => typeof(PluginRotary).IsAssignableFrom(t) && !t.IsAbstract))
-                    rotaryPlugins.Add((PluginRotary)Activator.CreateInstance(t));
-            }
+            rotaryPlugins.AddRange(Program.LoadPlugins<PluginRotary>());
 
             Program.Add("rotaries", "", "lists the rotary tables whose drive answers", a =>
             {
