@@ -120,19 +120,21 @@ namespace ZipReader
             if (_currentIndex < 0 || _currentIndex >= _file.Count)
                 throw new EndOfStreamException();
             
-            using (MemoryStream ms = new MemoryStream())
-            {
-                _file[_currentIndex].Extract(ms);
-                ms.Seek(0, SeekOrigin.Begin);
+            // The stream stays open, as GDI+ reads from it for the bitmap's whole lifetime.
+            MemoryStream ms = new MemoryStream();
+            _file[_currentIndex].Extract(ms);
+            ms.Seek(0, SeekOrigin.Begin);
 
-                return (Bitmap)Image.FromStream(ms);
-            }
+            return (Bitmap)Image.FromStream(ms);
         }
 
         public void Close()
         {
             if (_file == null)
                 throw new InvalidOperationException("Film file is not open");
+
+            _file.Dispose();
+            _file = null;
         }
 
         protected virtual void Dispose(bool disposing)
