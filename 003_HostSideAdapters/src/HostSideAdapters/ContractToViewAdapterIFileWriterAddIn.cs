@@ -62,6 +62,7 @@ namespace HostSideAdapters
         public ContractToViewAdapterIFileWriterAddIn(IFileWriterContract contract, IUnsafeNativeMethods unsafeNativeMethods)
         {
             this._contract = contract;
+            this._handle = new ContractHandle(this._contract);
             this._unsafeNativeMethods = unsafeNativeMethods;
         }
 
@@ -77,7 +78,7 @@ namespace HostSideAdapters
         {
             // Set the number of bytes to allocate for the MemoryMapped file big enough
             // to hold the image and a 40-byte header.
-            this._bytes = (width * bitsPerPixel + 7) / 8 * height + 40;
+            this._bytes = (width * bitsPerPixel + 31) / 32 * 4 * height + 40;
 
             // Pass the command to the add-in.
             SourceContract.Open(fullPathWithoutExtension, width, height, bitsPerPixel, framesPerSecond);            
