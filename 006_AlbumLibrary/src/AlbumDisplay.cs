@@ -387,7 +387,7 @@ namespace AlbumLibrary
         protected override void Sort()
         {
             // We want to keep the "New Album..." item pinned (if applicable) at the top.
-            int numTopItemsToKeepPinned = string.IsNullOrWhiteSpace(ActiveAlbum) ? 3 : 2;
+            int numTopItemsToKeepPinned = (string.IsNullOrWhiteSpace(ActiveAlbum) || !library.HasAlbum(ActiveAlbum)) ? 3 : 2;
             int loopExitCount           = numTopItemsToKeepPinned - 2;
 
             // Exit if there's nothing to sort.
