@@ -178,7 +178,7 @@ namespace AlbumLibrary
 
             // The album title must not contain invalid path characters or a period,
             // so that it can safely be used as a folder name.
-            var badPathCharacters = new List<char>(Path.GetInvalidPathChars()) {'.'};
+            var badPathCharacters = new List<char>(Path.GetInvalidFileNameChars()) {'.'};
             if(-1 != album.Title.IndexOfAny(badPathCharacters.ToArray()))
             { throw(new InvalidOperationException("Illegal characters in album title")); }
 
@@ -234,7 +234,7 @@ namespace AlbumLibrary
             { throw(new InvalidOperationException("New album title is not valid.")); }
 
             // Album title must have valid file path characters...
-            var badPathCharacters = new List<char>(Path.GetInvalidPathChars()) {'.'};
+            var badPathCharacters = new List<char>(Path.GetInvalidFileNameChars()) {'.'};
             if(-1 != album.Title.IndexOfAny(badPathCharacters.ToArray()))
             { throw(new InvalidOperationException("Illegal characters in new album title.")); }
 
@@ -245,6 +245,10 @@ namespace AlbumLibrary
             // Album must exist...
             if(this.albumLibrary.Keys.All(k => k.Title != albumTitle))
             { throw(new InvalidOperationException("Album does not exist.")); }
+
+            // New album title must not belong to another album...
+            if(album.Title != albumTitle && this.albumLibrary.Keys.Any(k => k.Title == album.Title))
+            { throw(new InvalidOperationException("Album already exists.")); }
 
             // Album timeframe must be an integer...
             int intParseResult = 0;
@@ -417,6 +421,10 @@ namespace AlbumLibrary
             var filmMatch = query.FirstOrDefault();
             if(filmMatch == null) 
             { throw(new InvalidOperationException("No matching film found.")); }
+
+            // The new film title must not belong to another film in the album...
+            if(this.GetFilms(albumTitle).Any(f => !ReferenceEquals(f, filmMatch) && f.Title == film.Title))
+            { throw(new InvalidOperationException("Film already exists.")); }
 
             // Just to make sure it's properly de-allocated...
             if(filmMatch.Thumbnail != null)
