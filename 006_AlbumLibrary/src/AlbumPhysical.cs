@@ -582,7 +582,7 @@ namespace AlbumLibrary
                 throw new System.InvalidOperationException("Invalid album title.");
             }
 
-            var albumFolderChar = new List<Char>(Path.GetInvalidPathChars()) {'.'};
+            var albumFolderChar = new List<Char>(Path.GetInvalidFileNameChars()) {'.'};
             if (-1 != album.Title.IndexOfAny(albumFolderChar.ToArray()))
             {
                 throw new System.InvalidOperationException("Invalid album name.");
@@ -763,6 +763,17 @@ namespace AlbumLibrary
             if (1 == film.FileNameVersionNumber)
             {
                 filmFile = film.Title + "." + filmDate.Year + "-" + filmDate.Month + "-" + filmDate.Day + "." + film.ReelNumber + ".";
+
+                var frameFormats = new[] { film.Regular8Frames, film.Super8Frames, film.SixteenFrames, film.SuperFrames, film.NineFrames }.Count(f => f > 0);
+                if (frameFormats > 1)
+                {
+                    throw new System.InvalidOperationException("Film frame counts span more than one format.");
+                }
+
+                if (0 == frameFormats)
+                {
+                    filmFile += "S0";
+                }
 
                 if (film.Regular8Frames > 0)
                 {
