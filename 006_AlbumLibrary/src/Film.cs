@@ -250,7 +250,8 @@ namespace AlbumLibrary
             {
                 SizeF textSize = e.Graphics.MeasureString(this.Description, font, width);
 
-                itemSize.Height = Properties.Resources.no_preview.Height + 30 + (int)(textSize.Height);
+                using (var noPreview = Properties.Resources.no_preview)
+                { itemSize.Height = noPreview.Height + 30 + (int)(textSize.Height); }
             } // /.font
 
             return(itemSize);
