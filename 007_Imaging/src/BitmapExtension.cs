@@ -265,15 +265,14 @@ namespace Imaging
                     int cropX = angledImage.Width - image.Width;
                     int cropY = angledImage.Height - image.Height;
 
-                    // cropX and cropY measure how much the canvas grew. The ROI starts twice that
-                    // amount in from the left and top, and its size is the original size minus
-                    // twice that amount. For example, a 1000x800 frame on a 1100x900 canvas gives
-                    // 100 and 100, so the ROI is (200, 200, 800, 600).
-                    angledImage.ROI = new Rectangle(cropX * 2, cropY * 2, image.Width - cropX * 2, image.Height - cropY * 2);
+                    // cropX and cropY measure how much the canvas grew. The ROI starts half that
+                    // amount in from the left and top, and its size is the original size. For
+                    // example, a 1000x800 frame on a 1100x900 canvas gives 100 and 100, so the ROI
+                    // is (50, 50, 1000, 800).
+                    angledImage.ROI = new Rectangle(cropX / 2, cropY / 2, image.Width, image.Height);
 
-                    // The trimmed region is scaled back to the original size with Lanczos
-                    // interpolation, which enlarges it. The result is then copied into the wrapper
-                    // over the bitmap's pixels.
+                    // The trimmed region is passed through a Lanczos resize to the original size.
+                    // The result is then copied into the wrapper over the bitmap's pixels.
                     using (Image<Bgr, byte> resized = angledImage.Resize(image.Width, image.Height, INTER.CV_INTER_LANCZOS4))
                     {
                         resized.CopyTo(image);
@@ -1214,7 +1213,8 @@ namespace Imaging
                 // within radius 3 and leaves all other pixels unchanged. The mask must match the
                 // image's width and height.
                 using (Image<Bgr, byte> image = new Image<Bgr, byte>(bd.Width, bd.Height, Math.Abs(bd.Stride), bd.Scan0))
-                using (Image<Gray, byte> onlyBad = new Image<Gray, byte>(md.Width, md.Height, Math.Abs(md.Stride), md.Scan0))
+                using (Image<Bgr, byte> maskImage = new Image<Bgr, byte>(md.Width, md.Height, Math.Abs(md.Stride), md.Scan0))
+                using (Image<Gray, byte> onlyBad = maskImage.Convert<Gray, byte>())
                 using (Image<Bgr, byte> restored = image.InPaint(onlyBad, 3))
                 {
                     // InPaint returns a new image, so the repaired pixels are copied into the
