@@ -103,35 +103,36 @@ namespace AdvanceEngine
                             // Check if valid archive
                             if (dataFlash == null || dataFlash.Length == 0) continue;
 
-                            var zip = new SevenZip.SevenZipExtractor(dataFlash);
-
-                            // Open to check for valid archive
-                            if (!zip.Check()) continue;
-
-                            // See if scanner info file is in it
-                            using (var scannerInfo = new MemoryStream())
+                            using (var zip = new SevenZip.SevenZipExtractor(dataFlash))
                             {
-                                try
+                                // Open to check for valid archive
+                                if (!zip.Check()) continue;
+
+                                // See if scanner info file is in it
+                                using (var scannerInfo = new MemoryStream())
                                 {
-                                    zip.ExtractFile("scannerInfo.xml", scannerInfo);
-                                }
-                                catch
-                                {
-                                    Report.Warning(string.Format(Warnings.CameraDataReadSkipped, physical.alias));
+                                    try
+                                    {
+                                        zip.ExtractFile("scannerInfo.xml", scannerInfo);
+                                    }
+                                    catch
+                                    {
+                                        Report.Warning(string.Format(Warnings.CameraDataReadSkipped, physical.alias));
                                     
-                                    // scannerInfo.xml was missing (key is 7z but has an incorrect format)
-                                    continue;
-                                }
-                                scannerInfo.Position = 0;
-
-                                using (new Report.Quiet())
-                                {
-                                    var tmpScanner = new AdvanceScanner();
-                                    if (!tmpScanner.Load(scannerInfo))
+                                        // scannerInfo.xml was missing (key is 7z but has an incorrect format)
                                         continue;
+                                    }
+                                    scannerInfo.Position = 0;
 
-                                    if (!scannerIDs.Contains(tmpScanner.scannerID))
-                                        scannerIDs.Add(tmpScanner.scannerID);
+                                    using (new Report.Quiet())
+                                    {
+                                        var tmpScanner = new AdvanceScanner();
+                                        if (!tmpScanner.Load(scannerInfo))
+                                            continue;
+
+                                        if (!scannerIDs.Contains(tmpScanner.scannerID))
+                                            scannerIDs.Add(tmpScanner.scannerID);
+                                    }
                                 }
                             }
                         }
@@ -293,6 +294,10 @@ namespace AdvanceEngine
                 {
                     cal.Add(scan.calibrationFileFullName);
                     txt.Add(scan.calibrationTextureFullName);
+                }
+                else
+                {
+                    return false;
                 }
             }
 
