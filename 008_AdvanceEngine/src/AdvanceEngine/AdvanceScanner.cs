@@ -235,9 +235,9 @@ namespace AdvanceEngine
                 Files.CopyFile(imageFiles[1], imageNames[0]);
                 Files.CopyFile(imgName, imageNames[1]);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                return false;
+                return Report.Error(string.Format(Errors.CalibrationLensCaptureFail, ex.Message));
             }
             return retValue;
         }
@@ -282,13 +282,18 @@ namespace AdvanceEngine
                 proj.setImage(img);
                 var worker = new CaptureWorker(this, new[] { img }, new Camera[] { cam });
                 if (!worker.EnterScanMode()) return null;
-                worker.Scan();
+                try
+                {
+                    worker.Scan();
 
-                var images = cam.GetImages();
-                if (images != null && images.Count > 0)
-                    retImg = images[0];
-
-                worker.LeaveScanMode();
+                    var images = cam.GetImages();
+                    if (images != null && images.Count > 0)
+                        retImg = images[0];
+                }
+                finally
+                {
+                    worker.LeaveScanMode();
+                }
             }
             catch (Exception ex)
             {
@@ -368,8 +373,9 @@ namespace AdvanceEngine
         {
             calibrator = GenerateCalibrator();
             if (calibrator == null) return false;
-            calibrator.Calibrate(calibrationFullName, false,
-                new[] { coverageXY1FullName, coverageXY2FullName, coverageZFullName }, true);
+            if (!calibrator.Calibrate(calibrationFullName, false,
+                new[] { coverageXY1FullName, coverageXY2FullName, coverageZFullName }, true))
+                return false;
             ReportCalibration(calibrator);
             var retValue = Save();
             if (retValue) ExportCalibration();
@@ -671,21 +677,23 @@ namespace AdvanceEngine
                             {
                                 cam.DataFlashRead(ms);
                                 if (ms == null || ms.Length == 0) continue;
-                                var sze = new SevenZipExtractor(ms);
-                                if (!sze.Check()) continue;
-                                using (var mss = new MemoryStream())
+                                using (var sze = new SevenZipExtractor(ms))
                                 {
-                                    sze.ExtractFile("scannerInfo.xml", mss);
-                                    mss.Position = 0;
-                                    var tmpScanner = new AdvanceScanner();
-                                    if (!tmpScanner.Load(mss)) continue;
-                                    if (tmpScanner.scannerID != this.scannerID) continue;
+                                    if (!sze.Check()) continue;
+                                    using (var mss = new MemoryStream())
+                                    {
+                                        sze.ExtractFile("scannerInfo.xml", mss);
+                                        mss.Position = 0;
+                                        var tmpScanner = new AdvanceScanner();
+                                        if (!tmpScanner.Load(mss)) continue;
+                                        if (tmpScanner.scannerID != this.scannerID) continue;
+                                    }
+                                    var files = sze.ArchiveFileNames.ToArray<string>();
+                                    sze.ExtractFiles(this.Dir, files);
+                                    if (!Load()) return false;
+                                    EngineHandler.CallCalibrationUpdate(EngineHandler.CalibrationEventState.ImportedFromCamera, scannerID);
+                                    return true;
                                 }
-                                var files = sze.ArchiveFileNames.ToArray<string>();
-                                sze.ExtractFiles(this.Dir, files);
-                                if (!Load()) return false;
-                                EngineHandler.CallCalibrationUpdate(EngineHandler.CalibrationEventState.ImportedFromCamera, scannerID);
-                                return true;
                             }
                         }
                     }
@@ -718,6 +726,8 @@ namespace AdvanceEngine
 
             if (InternalSetProjectorID(projectorID))
                 retValue &= proj != null && proj.Connect();
+            else
+                retValue = false;
 
             if (retValue) gamma = scanGamma;
             if (retValue) EngineHandler.CallScannerConnectionChanged(this.scannerID);
@@ -943,10 +953,10 @@ namespace AdvanceEngine
             if (proj == null) return null;
             var camera = textureCamera ?? camera1;
             if (camera == null) return null;
+            float prevExposureTime = 0;
             try
             {
                 Settings.Default._Scanning_IsCapturingTexture = true;
-                float prevExposureTime = 0;
                 if (camera == camera1 && !String.IsNullOrWhiteSpace(textureExposure))
                 {
                     prevExposureTime = camera1.exposureTime;
@@ -960,7 +970,6 @@ namespace AdvanceEngine
                 worker.Scan();
                 var images = camera.GetImages();
                 worker.LeaveScanMode();
-                if (prevExposureTime > 0) camera1.exposureTime = prevExposureTime;
                 return images == null || images.Count == 0 ? null : images[0];
             }
             catch
@@ -971,6 +980,7 @@ namespace AdvanceEngine
             finally
             {
                 Settings.Default._Scanning_IsCapturingTexture = false;
+                if (prevExposureTime > 0) camera1.exposureTime = prevExposureTime;
             }
         }
         private bool CaptureTexture(string filename)
@@ -996,11 +1006,12 @@ namespace AdvanceEngine
         {
             if (proj == null) return null;
             if (camera1 == null || camera2 == null) return null;
+            AdvanceExposure prevExp = null;
             try
             {
                 double minExp, curExp, maxExp;
                 this.GetExposureInfo(out minExp, out curExp, out maxExp);
-                var prevExp = new AdvanceExposure(this.gamma, curExp);
+                prevExp = new AdvanceExposure(this.gamma, curExp);
                 SetProjectorBrightnessAndShutterSpeed(new AdvanceExposure(markerGamma, markerExposure));
                 Image img = ScanImages.generateWhiteImage(proj.size, Settings.Default._Scanning_BinaryImagesHigh);
                 var worker = new CaptureWorker(this, new[] { img }, new Camera[] { camera1, camera2 });
@@ -1010,13 +1021,16 @@ namespace AdvanceEngine
                 images.AddRange(camera1.GetImages());
                 images.AddRange(camera2.GetImages());
                 worker.LeaveScanMode();
-                SetProjectorBrightnessAndShutterSpeed(prevExp);
                 return images == null || images.Count == 0 ? null : images;
             }
             catch
             {
                 Report.Error(Errors.Capture_CaptureFail, camera1.alias + " / " + camera2.alias);
                 return null;
+            }
+            finally
+            {
+                if (prevExp != null) SetProjectorBrightnessAndShutterSpeed(prevExp);
             }
         }
 
@@ -1068,6 +1082,7 @@ namespace AdvanceEngine
             for (var i = min; max.CombinedExposure - i.CombinedExposure - 0.01 > 0; )
             {
                 var next = GetNextHDRStep(i, Settings.Default.Scanning_HDR_StepSize);
+                if (next.CombinedExposure <= i.CombinedExposure) break;
                 ret.Add(next);
                 i = next;
             }
@@ -1399,11 +1414,14 @@ namespace AdvanceEngine
             var camera = camera2 ?? camera1;
             if (camera == null) return false;
 
+            var wasRunning = false;
+            var inScanMode = false;
             try
             {
-                var wasRunning = IsVideoRunning();
+                wasRunning = IsVideoRunning();
                 if (wasRunning) DoStopVideo();
                 if (!camera.EnterScanMode()) return false;
+                inScanMode = true;
 
                 Stopwatch sw = new Stopwatch();
                 var exposure = camera.exposureTime;
@@ -1441,14 +1459,18 @@ namespace AdvanceEngine
                 }
                 postCaptureDelay = (int)captureTime;
 
+                inScanMode = false;
                 camera.LeaveScanMode();
                 Save();
-
-                if (wasRunning) StartVideo();
             }
             catch
             {
                 return false;
+            }
+            finally
+            {
+                if (inScanMode) camera.LeaveScanMode();
+                if (wasRunning) StartVideo();
             }
             return true;
         }
