@@ -53,11 +53,17 @@ namespace AdvanceEngine
                 if (!string.IsNullOrEmpty(value) && lookup.ContainsKey(value))
                 {
                     uint uintValue = lookup[value];
-                    key = uintValue;
+                    if (cameraHandle == IntPtr.Zero)
+                    {
+                        key = uintValue;
+                    }
 
                     if (cameraHandle != IntPtr.Zero)
                     {
-                        EDSDK.EdsSetPropertyData(cameraHandle, propertyID, 0, 4, uintValue);
+                        if (EDSDK.EdsSetPropertyData(cameraHandle, propertyID, 0, 4, uintValue) == 0)
+                        {
+                            key = uintValue;
+                        }
                     }
                 }
             }
@@ -105,7 +111,8 @@ namespace AdvanceEngine
             {
                 float value;
                 
-                if (float.TryParse(speed.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out value))
+                if (float.TryParse(speed.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out value)
+                    && m_UsableTVLookup.ContainsKey(m_TVLookup[speed.Key]))
                 {
                     if (Math.Abs(value - milliseconds) < Math.Abs(closestSpeed - milliseconds))
                     {
@@ -262,7 +269,11 @@ namespace AdvanceEngine
                 {
                     uint key = (uint)m_ISODesc.PropDesc[i];
 
-                    m_UsableISOLookup[m_ISOLookup[key]] = key;
+                    string label;
+                    if (m_ISOLookup.TryGetValue(key, out label))
+                    {
+                        m_UsableISOLookup[label] = key;
+                    }
                 }
 
                 m_UsableImageQualityLookup.Clear();
@@ -278,7 +289,11 @@ namespace AdvanceEngine
                 {
                     uint key = (uint)m_WhiteBalanceDesc.PropDesc[i];
 
-                    m_UsableWhiteBalanceLookup[m_WhiteBalanceLookup[key]] = key;
+                    string label;
+                    if (m_WhiteBalanceLookup.TryGetValue(key, out label))
+                    {
+                        m_UsableWhiteBalanceLookup[label] = key;
+                    }
                 }
             }
             catch
@@ -344,9 +359,9 @@ namespace AdvanceEngine
             m_AVLookup[0x00000024] = "f/3.5";
             m_AVLookup[0x00000025] = "f/3.5";
             m_AVLookup[0x00000028] = "f/4";
-            m_AVLookup[0x0000002b] = "f/4";
+            m_AVLookup[0x0000002b] = "f/4.5";
             m_AVLookup[0x0000002c] = "f/4.5";
-            m_AVLookup[0x0000002d] = "f/5.6";
+            m_AVLookup[0x0000002d] = "f/5";
             m_AVLookup[0x00000030] = "f/5.6";
             m_AVLookup[0x00000033] = "f/6.3";
             m_AVLookup[0x00000034] = "f/6.7";
