@@ -116,7 +116,7 @@ namespace SlimDX.Direct3D9
         public int Width, Height;
     }
 
-    public class Surface
+    public class Surface : IDisposable
     {
         private readonly Bitmap bitmap;
         private Graphics graphics;
@@ -138,6 +138,8 @@ namespace SlimDX.Direct3D9
             graphics.Dispose();
             graphics = null;
         }
+
+        public void Dispose() { }
     }
 
     public class Texture : IDisposable

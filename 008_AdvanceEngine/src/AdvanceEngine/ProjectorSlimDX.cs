@@ -22,6 +22,8 @@ namespace AdvanceEngine {
 
         bool ignoreExceptions = false;
 
+        bool recovering = false;
+
         private CustomVertex[] vertices;
 
         internal override Size size
@@ -85,6 +87,7 @@ namespace AdvanceEngine {
         internal override bool Disconnect() {
             this.hide();
             this.initialized = false;
+            Microsoft.Win32.SystemEvents.SessionSwitch -= new Microsoft.Win32.SessionSwitchEventHandler(SystemEvents_SessionSwitch);
 
             foreach (DXCache cache in this.textureList) {
                 cache.tex.Dispose();
@@ -115,6 +118,7 @@ namespace AdvanceEngine {
             }
 
             Disconnect();
+            Microsoft.Win32.SystemEvents.SessionSwitch += new Microsoft.Win32.SessionSwitchEventHandler(SystemEvents_SessionSwitch);
 
             try
             {
@@ -182,11 +186,17 @@ namespace AdvanceEngine {
         }
 
         private void copyImageToTexture(Image img, Texture tex) {
-            Surface surf = tex.GetSurfaceLevel(0);
-            IntPtr hdc = surf.GetDC();
-            Graphics grp = Graphics.FromHdc(hdc);
-            grp.DrawImage(img, new Rectangle(0, 0, surf.Description.Width, surf.Description.Height));
-            surf.ReleaseDC(hdc);
+            using (Surface surf = tex.GetSurfaceLevel(0)) {
+                IntPtr hdc = surf.GetDC();
+                try {
+                    using (Graphics grp = Graphics.FromHdc(hdc)) {
+                        grp.DrawImage(img, new Rectangle(0, 0, surf.Description.Width, surf.Description.Height));
+                    }
+                }
+                finally {
+                    surf.ReleaseDC(hdc);
+                }
+            }
         }
 
         private Texture getTexture(Image image, bool cacheOnly) {
@@ -273,7 +283,18 @@ namespace AdvanceEngine {
                 if (!ignoreExceptions) {
                     if (ex.ResultCode == SlimDX.Direct3D9.ResultCode.DeviceLost || ex.ResultCode == SlimDX.Direct3D9.ResultCode.DeviceNotReset || ex.ResultCode == SlimDX.Direct3D9.ResultCode.DeviceHung
                     || ex.ResultCode == SlimDX.Direct3D9.ResultCode.DeviceRemoved) {
-                        this.initGraphics();
+                        // The image is set again once, so a device that stays lost ends here.
+                        if (!this.recovering) {
+                            this.recovering = true;
+                            try {
+                                if (this.initGraphics()) {
+                                    this.setImage(this.image);
+                                }
+                            }
+                            finally {
+                                this.recovering = false;
+                            }
+                        }
                     }
                 }
             }
