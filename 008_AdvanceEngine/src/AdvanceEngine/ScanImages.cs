@@ -226,6 +226,8 @@ namespace AdvanceEngine
             Image im = new Bitmap(size.Width, size.Height, PixelFormat.Format24bppRgb);
             Graphics g = Graphics.FromImage(im);
             g.FillRectangle(b, 0, 0, size.Width, size.Height);
+            g.Dispose();
+            b.Dispose();
 
             return im;
         }
@@ -254,6 +256,7 @@ namespace AdvanceEngine
             {
                 g.FillRectangle(b, 0, 0, size.Width, size.Height);
             }
+            b.Dispose();
             return im;
         }
 
@@ -279,6 +282,9 @@ namespace AdvanceEngine
 
                     g.DrawLine(p[i8], x, 0, x, im.Height);
                 }
+
+                foreach (Pen pen in p)
+                    pen.Dispose();
             }
 
             return im;
