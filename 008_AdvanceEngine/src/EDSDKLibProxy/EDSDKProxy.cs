@@ -1004,7 +1004,20 @@ namespace EDSDKLibProxy
         IntPtr ubIntPtr;
         uint inBufferSize;
         uint err = EDSDKLib32.EDSDK32.EdsGetPointer(inStreamRef, out ubIntPtr);
-        EDSDKLib32.EDSDK32.EdsGetLength(inStreamRef, out inBufferSize);
+        if (err == 0)
+        {
+          err = EDSDKLib32.EDSDK32.EdsGetLength(inStreamRef, out inBufferSize);
+        }
+        else
+        {
+          inBufferSize = 0;
+        }
+
+        if (err != 0 || ubIntPtr == IntPtr.Zero)
+        {
+          buffer = new byte[0];
+          return err;
+        }
 
         buffer = new byte[inBufferSize];
         Marshal.Copy(ubIntPtr, buffer, 0, (int)inBufferSize);
@@ -1417,14 +1430,16 @@ namespace EDSDKLibProxy
 
       try
       {
-        if (m_PropertyEventHandlers[inEvnet] != null)
+        string handlerKey = inCameraRef.ToString() + ":" + inEvnet.ToString();
+
+        if (m_PropertyEventHandlers[handlerKey] != null)
         {
-          ((GCHandle)m_PropertyEventHandlers[inEvnet]).Free();
+          ((GCHandle)m_PropertyEventHandlers[handlerKey]).Free();
         }
 
         ProxyPropertyEventHandler proxyCallback = new ProxyPropertyEventHandler(inPropertyEventHandler);
 
-        m_PropertyEventHandlers[inEvnet] = GCHandle.Alloc(proxyCallback);
+        m_PropertyEventHandlers[handlerKey] = GCHandle.Alloc(proxyCallback);
 
         return CanonProxy.EdsSetPropertyEventHandler(inCameraRef, inEvnet, proxyCallback.EventHandler, inContext);
       }
@@ -1453,14 +1468,16 @@ namespace EDSDKLibProxy
       }
       try
       {
-        if (m_ProxyObjectEventHandlers[inEvnet] != null)
+        string handlerKey = inCameraRef.ToString() + ":" + inEvnet.ToString();
+
+        if (m_ProxyObjectEventHandlers[handlerKey] != null)
         {
-          ((GCHandle)m_ProxyObjectEventHandlers[inEvnet]).Free();
+          ((GCHandle)m_ProxyObjectEventHandlers[handlerKey]).Free();
         }
 
         ProxyObjectEventHandler proxyCallback = new ProxyObjectEventHandler(inObjectEventHandler);
 
-        m_ProxyObjectEventHandlers[inEvnet] = GCHandle.Alloc(proxyCallback);
+        m_ProxyObjectEventHandlers[handlerKey] = GCHandle.Alloc(proxyCallback);
 
         return CanonProxy.EdsSetObjectEventHandler(inCameraRef, inEvnet, proxyCallback.EventHandler, inContext);
       }
@@ -1490,14 +1507,16 @@ namespace EDSDKLibProxy
 
       try
       {
-        if (m_ProxyStateEventHandlers[inEvnet] != null)
+        string handlerKey = inCameraRef.ToString() + ":" + inEvnet.ToString();
+
+        if (m_ProxyStateEventHandlers[handlerKey] != null)
         {
-          ((GCHandle)m_ProxyStateEventHandlers[inEvnet]).Free();
+          ((GCHandle)m_ProxyStateEventHandlers[handlerKey]).Free();
         }
 
         ProxyStateEventHandler proxyCallback = new ProxyStateEventHandler(inStateEventHandler);
 
-        m_ProxyStateEventHandlers[inEvnet] = GCHandle.Alloc(proxyCallback);
+        m_ProxyStateEventHandlers[handlerKey] = GCHandle.Alloc(proxyCallback);
 
         return CanonProxy.EdsSetCameraStateEventHandler(inCameraRef, inEvnet, proxyCallback.EventHandler, inContext);
       }
