@@ -182,18 +182,29 @@ namespace Common
                 throw new InvalidOperationException("Invalid stream.");
             }
 
-            if (stream.Length > actualBufferSize)
+            if (stream.Length > actualBufferSize - countSize)
             {
                 throw new InvalidOperationException("Image data is too large.");
             }
 
-            long position = key * actualBufferSize;
+            long position = key * actualBufferSize + countSize;
 
             byte[] sizeBuffer = BitConverter.GetBytes((Int32) stream.Length);
 
             Buffer.BlockCopy(sizeBuffer, 0, buffer, 0, countSize);
 
-            stream.Read(buffer, countSize, (Int32) stream.Length);
+            stream.Position = 0;
+            Int32 totalRead = 0;
+            while (totalRead < (Int32) stream.Length)
+            {
+                Int32 bytesRead = stream.Read(buffer, countSize + totalRead, (Int32) stream.Length - totalRead);
+                if (bytesRead == 0)
+                {
+                    throw new EndOfStreamException("Image data is incomplete.");
+                }
+
+                totalRead += bytesRead;
+            }
 
             // I need to seek on the buffered stream because we are going to write eventually.
             bufferedStream.Seek(position, SeekOrigin.Begin);
