@@ -21,7 +21,7 @@ namespace Common
         [DllImport("msvcrt.dll", CallingConvention = CallingConvention.Cdecl)]
         public static extern IntPtr memcpy(IntPtr dest, IntPtr src, int count);
 
-        [DllImport("user32.dll", CallingConvention = CallingConvention.Cdecl)]
+        [DllImport("user32.dll", CallingConvention = CallingConvention.StdCall)]
         public static extern IntPtr SendMessage(IntPtr handle, int msg, IntPtr parameter1, IntPtr parameter2);
     }
 
