@@ -13,7 +13,7 @@ namespace RetroScanHD
             WorkerReportsProgress = true;
             WorkerSupportsCancellation = true;
             DoWork += WorkRoutine;
-            done = new AutoResetEvent(false);
+            done = new ManualResetEvent(false);
             stop = new AutoResetEvent(false);
             disposed = false;
         }
@@ -31,6 +31,29 @@ namespace RetroScanHD
         public void Play()
         {
             Stop();
+            if (IsBusy)
+            {
+                RunWorkerCompleted -= RestartAfterStop;
+                RunWorkerCompleted += RestartAfterStop;
+                return;
+            }
+            stop.Reset();
+            done.Reset();
+            RunWorkerAsync();
+        }
+
+        /// <summary>Starts playback again once the previous run has completed.</summary>
+        /// <param name="sender">BackgroundPlayer object raising the event.</param>
+        /// <param name="e">Completion arguments.</param>
+        private void RestartAfterStop(object sender, RunWorkerCompletedEventArgs e)
+        {
+            RunWorkerCompleted -= RestartAfterStop;
+            if (IsBusy)
+            {
+                return; // Started already by another completion handler.
+            }
+            stop.Reset();
+            done.Reset();
             RunWorkerAsync();
         }
 
@@ -54,7 +77,7 @@ namespace RetroScanHD
             Thread.CurrentThread.Priority = ThreadPriority.AboveNormal;
             var playTimer = new Stopwatch();
             playTimer.Start();
-            while (!backgroundPlayer.CancellationPending && !stop.WaitOne(0))
+            while (!backgroundPlayer.CancellationPending && !backgroundPlayer.stop.WaitOne(0))
             {
                 Thread.Sleep(2);
                 var currentFrame = 
@@ -65,7 +88,7 @@ namespace RetroScanHD
             {
                 e.Cancel = true;
             }
-            done.Set();
+            backgroundPlayer.done.Set();
         }
 
         /// <summary>Properly disposed of the BackgroundPlayer class' dependents.</summary>
@@ -95,11 +118,11 @@ namespace RetroScanHD
             base.Dispose(disposing);
         }
 
-        /// <summary>AutoResetEvent to temporarily stop a work thread.</summary>
-        private static AutoResetEvent done;
+        /// <summary>Set when the work thread has left, until the next run starts.</summary>
+        private ManualResetEvent done;
 
         /// <summary>AutoResetEvent to permanently stop a work thread.</summary>
-        private static AutoResetEvent stop;
+        private AutoResetEvent stop;
 
         /// <summary>Flag checking whether object and its children are disposed of.</summary>
         private bool disposed;
