@@ -34,9 +34,9 @@ namespace RetroScanHD.Controls
                 {
                     paintEvent.Graphics.FillRectangle(brush, ClientRectangle);
                 }
-                paintEvent.Graphics.DrawImage(image, new Rectangle(paintEvent.ClipRectangle.X + 1,
-                    paintEvent.ClipRectangle.Y + 1, paintEvent.ClipRectangle.Width - 2,
-                    paintEvent.ClipRectangle.Height - 2));
+                paintEvent.Graphics.DrawImage(image, new Rectangle(ClientRectangle.X + 1,
+                    ClientRectangle.Y + 1, ClientRectangle.Width - 2,
+                    ClientRectangle.Height - 2));
             }
 
             // Custom Appearance
@@ -47,8 +47,8 @@ namespace RetroScanHD.Controls
             using (var pen = new Pen(Color.White))
             {
                 pen.Alignment = System.Drawing.Drawing2D.PenAlignment.Inset;
-                paintEvent.Graphics.DrawRectangle(pen, paintEvent.ClipRectangle.X,
-                    paintEvent.ClipRectangle.Y, paintEvent.ClipRectangle.Width - 1, paintEvent.ClipRectangle.Height - 1);
+                paintEvent.Graphics.DrawRectangle(pen, ClientRectangle.X,
+                    ClientRectangle.Y, ClientRectangle.Width - 1, ClientRectangle.Height - 1);
             }
         }
 
@@ -78,7 +78,7 @@ namespace RetroScanHD.Controls
 
             // Redraw button to respond to "not pressed" state.
             Invalidate();
-            base.OnMouseDown(mevent);
+            base.OnMouseUp(mevent);
         }
 
         /// <summary>Gets and sets "pressed" state.</summary>
@@ -115,7 +115,6 @@ namespace RetroScanHD.Controls
             InitializeComponent();
             AllowPress = null;
             AllowVisible = null;
-            SetStyle(ControlStyles.StandardClick, true);
 
             // Color and shape setting.
             FlatStyle = FlatStyle.Flat;
