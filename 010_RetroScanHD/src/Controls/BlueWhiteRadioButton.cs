@@ -120,7 +120,7 @@ namespace RetroScanHD.Controls
                 args.Graphics.FillRectangle(brush, args.ClipRectangle);
 
             using (var brush = new SolidBrush(ForeColor))
-                args.Graphics.DrawString(Text, Font, brush, args.ClipRectangle);
+                args.Graphics.DrawString(Text, Font, brush, ClientRectangle);
         }
 
         ///-------------------------------------------------------------------------------------------------
