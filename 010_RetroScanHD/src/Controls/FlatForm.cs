@@ -84,13 +84,13 @@ namespace RetroScanHD.Controls
             /// Draw white border around form.
             /// 
             
-            if (args.ClipRectangle.Left == 0 && args.ClipRectangle.Top == 0)
+            if (ClientSize.Width > 0 && ClientSize.Height > 0)
             {
                 using (var pen = new Pen(Color.White))
                 {
                     pen.Alignment = PenAlignment.Inset;
 
-                    args.Graphics.DrawRectangle(pen, 0, 0, args.ClipRectangle.Width - 1, args.ClipRectangle.Height - 1);
+                    args.Graphics.DrawRectangle(pen, 0, 0, ClientSize.Width - 1, ClientSize.Height - 1);
                 }
             }
         }
