@@ -88,5 +88,18 @@ namespace RetroScanHD.Controls
 
             base.OnMouseDown(e);
         }
+
+        /// <summary>
+        /// Keeps the native trackbar from handling left clicks while AllowScroll returns false.
+        /// </summary>
+        protected override void WndProc(ref Message m)
+        {
+            const int WM_LBUTTONDOWN = 0x201;
+            const int WM_LBUTTONDBLCLK = 0x203;
+            if ((m.Msg == WM_LBUTTONDOWN || m.Msg == WM_LBUTTONDBLCLK) && AllowScroll != null && !AllowScroll())
+                return;
+
+            base.WndProc(ref m);
+        }
     }
 }
