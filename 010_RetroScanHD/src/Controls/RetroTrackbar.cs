@@ -238,12 +238,12 @@ namespace RetroScanHD.Controls
             case Keys.Down :
             case Keys.Left : 
               Value -= SmallChange;
-              OnScroll?.Invoke(this, new ScrollEventArgs(ScrollEventType.SmallDecrement, SmallChange));
+              OnScroll?.Invoke(this, new ScrollEventArgs(ScrollEventType.SmallDecrement, Value));
               break;
             case Keys.Up :
             case Keys.Right :
               Value += SmallChange;
-              OnScroll?.Invoke(this, new ScrollEventArgs(ScrollEventType.SmallIncrement, SmallChange));
+              OnScroll?.Invoke(this, new ScrollEventArgs(ScrollEventType.SmallIncrement, Value));
               break;
             // Home key positions slider to extreme left
             case Keys.Home :
@@ -256,11 +256,11 @@ namespace RetroScanHD.Controls
             // PgUp/PgDown key smart page increments
             case Keys.PageDown :
               Value -= LargeChange;
-              OnScroll?.Invoke(this, new ScrollEventArgs(ScrollEventType.LargeDecrement, LargeChange));
+              OnScroll?.Invoke(this, new ScrollEventArgs(ScrollEventType.LargeDecrement, Value));
               break;
             case Keys.PageUp :
               Value += LargeChange;
-              OnScroll?.Invoke(this, new ScrollEventArgs(ScrollEventType.LargeIncrement, LargeChange));
+              OnScroll?.Invoke(this, new ScrollEventArgs(ScrollEventType.LargeIncrement, Value));
               break;
             
           }
@@ -368,7 +368,6 @@ namespace RetroScanHD.Controls
           // Capture mouse and let mouse move event do the rest.
           Capture = true;
           OnScroll?.Invoke(this, new ScrollEventArgs(ScrollEventType.ThumbTrack, Value));
-          ValueChanged?.Invoke(this, new EventArgs());
 
           OnMouseMove(ex);
         }
@@ -382,7 +381,6 @@ namespace RetroScanHD.Controls
           Capture = false;
 
           OnScroll?.Invoke(this, new ScrollEventArgs(ScrollEventType.EndScroll, Value));
-          ValueChanged?.Invoke(this, new EventArgs());
 
           Invalidate();
         }
@@ -415,11 +413,12 @@ namespace RetroScanHD.Controls
           if(newValue == Maximum)
             scrollEventTypeEnum = ScrollEventType.Last;
 
+          bool valueChanged = newValue != _value;
           _value = newValue;
 
           if(OnScroll != null)
             OnScroll(this, new ScrollEventArgs(scrollEventTypeEnum, Value));
-          if(ValueChanged != null)
+          if(valueChanged && ValueChanged != null)
             ValueChanged(this, new EventArgs());
           
           Invalidate();
