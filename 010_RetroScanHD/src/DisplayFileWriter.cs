@@ -114,6 +114,14 @@ namespace RetroScanHD
             if (_frameUpdater == null)
                 return;
 
+            if (_frameUpdater.IsBusy)
+            {
+                if (bitmap != null)
+                    bitmap.Dispose();
+
+                return;
+            }
+
             _frameUpdater.RunWorkerAsync(bitmap);
         }
 
