@@ -82,7 +82,10 @@ namespace RetroScanHD
             Stage1 = null;
             Stage2 = null;
             Stage3 = null;
-            PipelineTask = null;
+            if (PipelineTask != null && PipelineTask.IsCompleted)
+            {
+                PipelineTask = null;
+            }
             disposed = true;
         }
         #endregion
@@ -166,7 +169,7 @@ namespace RetroScanHD
                 Buffer2 = new BlockingCollection<Bitmap>(BufferSize); // Get ready for new input.
             }
 
-            if (PipelineTask != null)
+            if (PipelineTask != null && PipelineTask.IsCompleted)
             {
                 PipelineTask.Dispose();
                 PipelineTask = null;
@@ -329,8 +332,9 @@ namespace RetroScanHD
                             break;
                         }
                         using (var stream = reader[i])
+                        using (var image = Image.FromStream(stream))
                         {
-                            bitmap = (Bitmap)Image.FromStream(stream); // Create the bitmap.   
+                            bitmap = new Bitmap(image); // Create the bitmap.   
                             output.Add(bitmap, token); // Place the bitmap in the queue.
                             bitmap = null;
                         }
@@ -371,6 +375,7 @@ namespace RetroScanHD
                 {
                     if (token.IsCancellationRequested)
                     {
+                        bitmap.Dispose();
                         break;
                     }
                                                 
@@ -400,8 +405,19 @@ namespace RetroScanHD
                         // Sometimes 1080 width requires square pixels.
                         tempBitmap = bitmap.ResizeBitmapAlternate(item.Size.Width, item.Size.Height, item.AspectRatio);
                     }
-                    output.Add(tempBitmap, token);
-                    bitmap.Dispose();
+                    try
+                    {
+                        output.Add(tempBitmap, token);
+                    }
+                    catch
+                    {
+                        tempBitmap.Dispose();
+                        throw;
+                    }
+                    finally
+                    {
+                        bitmap.Dispose();
+                    }
                 }
             }
             catch (Exception e)
@@ -481,6 +497,7 @@ namespace RetroScanHD
                     {
                         if (token.IsCancellationRequested)
                         {
+                            bitmap.Dispose();
                             break;
                         }
                         if (!isOpen)
