@@ -108,21 +108,28 @@ namespace RetroScanHD
             try
             {
                 int num = this.bufferedStream.Read(this.buffer, 0, this.bufferSize);
-                if (num == 0)
+                while (num > 0 && num < this.bufferSize)
+                {
+                    int more = this.bufferedStream.Read(this.buffer, num, this.bufferSize - num);
+                    if (more == 0)
+                    {
+                        break;
+                    }
+                    num += more;
+                }
+                if (num < 4)
                 {
                     throw new EndOfStreamException();
                 }
                 int size = BitConverter.ToInt32(this.buffer, 0);
-                if (size < 0 || size > this.bufferSize - 4)
+                if (size < 0 || size > this.bufferSize - 4 || size > num - 4)
                 {
                     throw new InvalidDataException("Frame size is invalid.");
                 }
                 byte[] buffer = new byte[size];
                 Buffer.BlockCopy(this.buffer, 4, buffer, 0, size);
-                using (MemoryStream inStream = new MemoryStream(buffer))
-                {
-                    bitmap = (Bitmap)Image.FromStream(inStream);
-                }
+                // The stream stays open, as GDI+ reads from it for the bitmap's whole lifetime.
+                bitmap = (Bitmap)Image.FromStream(new MemoryStream(buffer));
                 result = bitmap;
                 bitmap = null;
             }
@@ -162,7 +169,10 @@ namespace RetroScanHD
                     }
                     if (this.fileStream != null)
                     {
-                        this.fileStream.Flush();
+                        if (this.fileStream.CanRead)
+                        {
+                            this.fileStream.Flush();
+                        }
                         this.fileStream.Dispose();
                         this.fileStream = null;
                     }
