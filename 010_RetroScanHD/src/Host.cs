@@ -135,6 +135,8 @@ namespace RetroScanHD
                 }
                 catch (Exception e)
                 {            
+                    _addIns = addIns;
+                    ReleaseAddIns();
                     throw new InvalidOperationException("Trouble loading plug-in (" + token.Name + ").", e);
                 }
             }
