@@ -324,7 +324,7 @@ namespace RetroScanHD
                 var message = string.Format(
                     CultureInfo.InvariantCulture,
                     Resources.MainForm_Error_Loading_PlugIns,
-                    ex.Message, ex.InnerException.Message);
+                    ex.Message, ex.InnerException != null ? ex.InnerException.Message : string.Empty);
                 FlatForm.ShowMessage(message);
 
                 this.shouldClose = true;
