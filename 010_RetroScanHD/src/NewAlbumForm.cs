@@ -81,7 +81,7 @@ namespace RetroScanHD
                 return;
             }
 
-            var illegal = new List<Char>(System.IO.Path.GetInvalidPathChars()) {'.'};
+            var illegal = new List<Char>(System.IO.Path.GetInvalidFileNameChars()) {'.'};
             if (-1 != tbxAlbumTitle.Text.IndexOfAny(illegal.ToArray()))
             {
                 ShowMessage(Resources.NewAlbumForm_btnOK_Click_Your_album_title_contains_illegal_characters_);
