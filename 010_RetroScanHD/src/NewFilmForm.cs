@@ -370,6 +370,12 @@ namespace RetroScanHD
             tbrThumbnail.Maximum = (int)filmRepresentation.Count - 1;
             tbrThumbnail.Value = film.ThumbnailIndex;
 
+            if (pbxThumbnail.Image != null)
+            {
+                pbxThumbnail.Image.Dispose();
+                pbxThumbnail.Image = null;
+            }
+
             pbxThumbnail.Image = GetFrame(film.ThumbnailIndex);
         }
 
