@@ -483,6 +483,8 @@ namespace RetroScanHD
             {
                 setting.Value = value;
             }
+            if (!document.Elements(field).Any())
+                document.Add(new XElement(field, value));
             document.Save(Location);
         }
 
