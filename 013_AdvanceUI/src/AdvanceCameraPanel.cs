@@ -177,7 +177,7 @@ namespace AdvanceUI
 
         private void exposureComboBox_EditValueChanged(object sender, EventArgs e)
         {
-            if (advanceScanner == null) return;
+            if (ignoreEvents || advanceScanner == null) return;
             advanceScanner.textureExposure = (string)exposureComboBox.EditValue;
             if (advanceScanner.textureCamera != null) {
                 advanceScanner.textureCamera.SetExposure(advanceScanner.textureExposure);
