@@ -24,9 +24,9 @@ namespace AdvanceUI
 
             UpdateUI();
 
-            advanceScanner.ProjectorChanged += (owner, e) => { UpdateUI(); };
-            advanceScanner.CameraChanged += (string type, int camID) => { UpdateUI(); };
-            advanceScanner.CameraExposureChanged += (s) => { UpdateExposureUI();  };
+            advanceScanner.ProjectorChanged += advanceScanner_ProjectorChanged;
+            advanceScanner.CameraChanged += advanceScanner_CameraChanged;
+            advanceScanner.CameraExposureChanged += advanceScanner_CameraExposureChanged;
             EngineHandler.ScannerConnectionChanged += new EngineHandler.ScannerEventHandler(scanner_StatusChanged);
             EngineHandler.ScannerSettingChanged += new EngineHandler.ScannerEventHandler(OnScannerSettingChanged);
             this.Disposed += new EventHandler(AdvanceSettingCtrl_Disposed);
@@ -36,6 +36,25 @@ namespace AdvanceUI
         {
             EngineHandler.ScannerSettingChanged -= new EngineHandler.ScannerEventHandler(OnScannerSettingChanged);
             EngineHandler.ScannerConnectionChanged -= new EngineHandler.ScannerEventHandler(scanner_StatusChanged);
+            if (advanceScanner == null) return;
+            advanceScanner.ProjectorChanged -= advanceScanner_ProjectorChanged;
+            advanceScanner.CameraChanged -= advanceScanner_CameraChanged;
+            advanceScanner.CameraExposureChanged -= advanceScanner_CameraExposureChanged;
+        }
+
+        private void advanceScanner_ProjectorChanged(object owner, object e)
+        {
+            UpdateUI();
+        }
+
+        private void advanceScanner_CameraChanged(string type, int camID)
+        {
+            UpdateUI();
+        }
+
+        private void advanceScanner_CameraExposureChanged(object s)
+        {
+            UpdateExposureUI();
         }
 
         private void OnScannerSettingChanged(string _scannerID)
