@@ -98,6 +98,7 @@ namespace AdvanceUI
         private void disposing(object sender, EventArgs e)
         {
             EngineHandler.CalibrationUpdate -= EngineHandler_CalibrationUpdate;
+            Settings.Default.PropertyChanged -= DefaultOnPropertyChanged;
 
             if (advanceScanner == null)
                 return;
