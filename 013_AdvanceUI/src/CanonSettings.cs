@@ -57,10 +57,15 @@ namespace AdvanceUI
 
         private void scanner_CameraExposureChanged(string camID)
         {
-            if (camera.cameraID != camID)
+            if (camera.cameraID != camID || ignoreEvents > 0)
                 return;
-            m_OldShutterSpeed = camera.properties.shutterSpeed;
-            findAndSetSelectedIndex(comboBoxShutterSpeed, m_OldShutterSpeed);
+            ignoreEvents++;
+            try
+            {
+                m_OldShutterSpeed = camera.properties.shutterSpeed;
+                findAndSetSelectedIndex(comboBoxShutterSpeed, m_OldShutterSpeed);
+            }
+            finally { ignoreEvents--; }
         }
         private static void findAndSetSelectedIndex(DevExpress.XtraEditors.ComboBoxEdit comboBox, string value)
         {
@@ -188,7 +193,9 @@ namespace AdvanceUI
             if ((camera == null) || (camera.properties == null)) return;
             string shutterSpeed = (string)comboBoxShutterSpeed.Properties.Items[comboBoxShutterSpeed.SelectedIndex];
             camera.properties.SetShutterSpeed(camera.camera, shutterSpeed);
-            scanner.CallCameraExposureChanged(camera.cameraID);
+            ignoreEvents++;
+            try { scanner.CallCameraExposureChanged(camera.cameraID); }
+            finally { ignoreEvents--; }
         }
 
         private void comboBoxISO_SelectedIndexChanged(object sender, EventArgs e)
