@@ -1057,14 +1057,24 @@ namespace AdvanceUI
 
                             m_Format7ImageSettings.pixelFormat = format7PixelFormatTuples[(string)comboPixelFormat.SelectedItem];
 
-                            setFormat7Configuration(m_Format7ImageSettings, m_PercentSpeed);
+                            bool succeeded = setFormat7Configuration(m_Format7ImageSettings, m_PercentSpeed);
+                            if (!succeeded)
+                                break;
                         }
                         return;
                     }
                 }
 
                 // should only reach this point if we tried to set fmt7 pix fmt but failed
-                populatePixelFormats(currentMode);
+                try
+                {
+                    ignoreEvents = true;
+                    populatePixelFormats(currentMode);
+                }
+                finally
+                {
+                    ignoreEvents = false;
+                }
             }
         }
 
