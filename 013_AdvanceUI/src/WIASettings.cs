@@ -80,7 +80,15 @@ namespace AdvanceUI
                     this.camera.SetShutterSpeed(shutterSpeed);
                     // Only shutter speed raises CameraExposureChanged, which also reaches this
                     // window's own scanner_CameraExposureChanged.
-                    this.scanner.CallCameraExposureChanged(this.camera.cameraID);
+                    this.ignoreEvents++;
+                    try
+                    {
+                        this.scanner.CallCameraExposureChanged(this.camera.cameraID);
+                    }
+                    finally
+                    {
+                        this.ignoreEvents--;
+                    }
                 }
             }
         }
@@ -223,10 +231,18 @@ namespace AdvanceUI
             // The event fires for any camera of the scanner; only this camera's ID is handled.
             // Updating m_OldShutterSpeed here means Cancel restores the most recent externally set
             // speed.
-            if (this.camera.cameraID == camID)
+            if ((this.camera.cameraID == camID) && (this.ignoreEvents <= 0))
             {
-                this.m_OldShutterSpeed = this.camera.GetShutterSpeed();
-                findAndSetSelectedIndex(this.comboBoxShutterSpeed, this.m_OldShutterSpeed);
+                this.ignoreEvents++;
+                try
+                {
+                    this.m_OldShutterSpeed = this.camera.GetShutterSpeed();
+                    findAndSetSelectedIndex(this.comboBoxShutterSpeed, this.m_OldShutterSpeed);
+                }
+                finally
+                {
+                    this.ignoreEvents--;
+                }
             }
         }
 
