@@ -136,7 +136,7 @@ namespace TriggeredCamera
         /// Hand-off between the camera callback thread and ReadFrame; the bound of 25 caps how many
         /// unread images are held.
         /// </summary>
-        private readonly BlockingCollection<ManagedImage> incomingImages;
+        private BlockingCollection<ManagedImage> incomingImages;
 
         /// <summary>
         /// Taken from the first ReadFrame call; until then OnIncomingImage drops every image.
@@ -335,6 +335,7 @@ namespace TriggeredCamera
                 throw new ArgumentException("Invalid argument", "source");
             }
 
+            _isNegative = false;
             if (0 != leftOffset)
             {
                 _isNegative = true;
@@ -373,6 +374,12 @@ namespace TriggeredCamera
                 // a time limit.
                 _timer.Stop();
                 _timer.Reset();
+
+                if (incomingImages.IsAddingCompleted)
+                {
+                    incomingImages.Dispose();
+                    incomingImages = new BlockingCollection<ManagedImage>(25);
+                }
 
                 // Gauge codes: 1 Regular8, 2 Sixteen, 3 Super, 4 Nine; anything else gives Super8.
                 switch (sprocketTopDistance)
@@ -807,14 +814,7 @@ namespace TriggeredCamera
 
                 // Restarted after every returned frame, so the 90-second idle limit counts from
                 // the last delivery.
-                if (!_timer.IsRunning)
-                {
-                    _timer.Start();
-                }
-                else
-                {
-                    _timer.Restart();
-                }
+                _timer.Restart();
 
                 {
                     // The crop uses the parameters taken at the start of this call.
@@ -837,6 +837,12 @@ namespace TriggeredCamera
             try
             {
                 incomingImages.CompleteAdding();
+                ManagedImage queuedImage;
+                while (incomingImages.TryTake(out queuedImage))
+                {
+                    queuedImage.bitmap.Dispose();
+                    queuedImage.Dispose();
+                }
                 if (null == _camera) return;
                 _camera.StopCapture();
                 if (_camera.IsConnected())
@@ -1270,11 +1276,13 @@ namespace TriggeredCamera
                 var sourceData = sourceImage.LockBits(new Rectangle(0, 0, sourceImage.Width, sourceImage.Height),
                                                       ImageLockMode.ReadOnly, PixelFormat.Format24bppRgb);
                 // The target is locked only over the region's size at the computed row offset, and
-                // the copy below moves Stride × height bytes as one block from the source's first
-                // row.
+                // the copy below moves it row by row, as the target's rows can be longer.
                 var targetData = targetBitmap.LockBits(new Rectangle(0, offset, sourceImage.Width, sourceImage.Height),
                                                        ImageLockMode.WriteOnly, PixelFormat.Format24bppRgb);
-                fc2Helper.MemoryCopy(targetData.Scan0, sourceData.Scan0, targetData.Stride*sourceImage.Height);
+                for (var row = 0; row < sourceImage.Height; row++)
+                {
+                    fc2Helper.MemoryCopy(IntPtr.Add(targetData.Scan0, row*targetData.Stride), IntPtr.Add(sourceData.Scan0, row*sourceData.Stride), sourceImage.Width*3);
+                }
 
                 targetBitmap.UnlockBits(targetData);
                 sourceImage.UnlockBits(sourceData);
@@ -1576,7 +1584,11 @@ namespace TriggeredCamera
             if (incomingImages.IsAddingCompleted) return;
             if (null == cancellationTokenSource) return;
             var clonedImage = CloneManagedImage(image);
-            incomingImages.TryAdd(clonedImage);
+            if (!incomingImages.TryAdd(clonedImage))
+            {
+                clonedImage.bitmap.Dispose();
+                clonedImage.Dispose();
+            }
         }
 
         /// <summary>
@@ -1630,6 +1642,10 @@ namespace TriggeredCamera
             catch (OperationCanceledException)
             {
                 image = null;
+            }
+            catch (InvalidOperationException)
+            {
+                throw new EndOfStreamException();
             }
             if (null == image)
             {
