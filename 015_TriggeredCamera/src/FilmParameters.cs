@@ -50,6 +50,7 @@ namespace TriggeredCamera
 			SprocketVerticalTop = source.SprocketVerticalTop;
 			Width = source.Width;
 			Height = source.Height;
+			FrameAdjustment = source.FrameAdjustment;
 			ScanTop = new Point(source.ScanTop.X, source.ScanTop.Y);
 			ScanBottom = new Point(source.ScanBottom.X, source.ScanBottom.Y);
 			SprocketCorner = source.SprocketCorner;
