@@ -15,12 +15,14 @@ namespace DriverUninstall {
                     WindowStyle = ProcessWindowStyle.Normal
                 };
 
+            int exitCode;
             using (Process proc = Process.Start(procInfo)) {
                 proc.WaitForExit();
+                exitCode = proc.ExitCode;
             }
             RemoveShortcutFolder("Northwind Imaging");
 
-            return 1;
+            return exitCode;
         }
 
         /// <summary>
