@@ -2,6 +2,7 @@ using System;
 using System.Threading;
 using System.IO.Ports;
 using System.Collections.Generic;
+using System.Globalization;
 
 
 namespace PluginRotaryMoons
@@ -137,6 +138,7 @@ namespace PluginRotaryMoons
         return true;
 
       DisconnectCOM();
+      port.DataReceived -= new SerialDataReceivedEventHandler(Port_DataReceived);
       port.DataReceived += new SerialDataReceivedEventHandler(Port_DataReceived);
       port.PortName = portName;
       try
@@ -205,7 +207,7 @@ namespace PluginRotaryMoons
 
       if (buffer.IndexOf("ID=") != -1)
       { // Get number of steps
-        stepsDone = Convert.ToInt32(buffer.Substring(3));
+        stepsDone = Convert.ToInt32(buffer.Substring(buffer.IndexOf("ID=") + 3));
         buffer = "";
         comEventHandle.Set();
         return;
@@ -249,11 +251,11 @@ namespace PluginRotaryMoons
       done = false;
       currMotor = motor;
       stepsDone = 0;
-      if (!write("AC" + acceleration.ToString() + "\r"))
+      if (!write("AC" + acceleration.ToString(CultureInfo.InvariantCulture) + "\r"))
         return false;
-      if (!write("DE" + acceleration.ToString() + "\r"))
+      if (!write("DE" + acceleration.ToString(CultureInfo.InvariantCulture) + "\r"))
         return false;
-      if (!write("VE" + maxSpeed.ToString() + "\r"))
+      if (!write("VE" + maxSpeed.ToString(CultureInfo.InvariantCulture) + "\r"))
         return false;
       if (!write("FL" + (-1 * steps) + "\r"))
         return false;
