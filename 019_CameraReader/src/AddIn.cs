@@ -222,8 +222,7 @@ namespace CameraReader
             }
 
             // Negative stock also makes GenerateFrame skip the lookup-table pass on every frame.
-            if (leftOffset!=0)
-                _isNegative=true;
+            _isNegative = leftOffset != 0;
 
             // Zero keeps the previous denominator, initially 2481. The shutter property takes
             // milliseconds, so 2481 gives 1000 / 2481 ≈ 0.403 ms.
@@ -592,17 +591,9 @@ namespace CameraReader
                     break;
                 }
             } //while
-            // Start after a pause resumes from the frozen elapsed value rather than zero; Restart
-            // after a normal accepted frame sets it back to zero, so the idle limit measures the
-            // gap between accepted frames.
-            if (!_timer.IsRunning)
-            {
-                _timer.Start ();
-            }
-            else
-            {
-                _timer.Restart ();
-            }
+            // Restarted after every accepted frame, also after a pause, so the idle limit measures
+            // the gap between accepted frames.
+            _timer.Restart ();
             // The returned Bitmap is new and owned by the caller; ColorImage is reused for the
             // next frame.
             return GenerateFrame (ColorImage, activeParameters, descriptor, _displayMode);
@@ -870,7 +861,7 @@ namespace CameraReader
             }
 
             // Left edges are sorted ascending, so the value finally stored in AverageLeftExtent is
-            // the leftmost edge found.
+            // the second leftmost edge when two or more were found, otherwise the only one.
             var sorted = widths.OrderBy (t => t.Item1).Select (t => t.Item1).ToArray ();
 
             line.TotalWidth = candidate.Item2;
@@ -882,8 +873,10 @@ namespace CameraReader
             {
                 line.AverageLeftExtent = sorted[1];
             }
-
-            line.AverageLeftExtent = sorted[0];
+            else
+            {
+                line.AverageLeftExtent = sorted[0];
+            }
         }
 
         /// <summary>
