@@ -42,6 +42,7 @@ namespace CameraReader
             this.SprocketVerticalTop = source.SprocketVerticalTop;
             this.Width = source.Width;
             this.Height = source.Height;
+            this.FrameAdjustment = source.FrameAdjustment;
         }
     }
 
