@@ -48,9 +48,8 @@ namespace ZipWriter
 
         /// <summary>
         /// Numbers the zip entries and is incremented before each frame, so the first entry is 1.
-        /// Being a ushort, it wraps to 0 after 65535 in the default unchecked context.
         /// </summary>
-        private ushort _count;
+        private int _count;
 
         /// <summary>
         /// Set by Open and used by AppendFrame to size both the bitmap and the copy, so Open must
