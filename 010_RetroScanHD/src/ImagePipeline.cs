@@ -433,7 +433,10 @@ namespace RetroScanHD
             this.Stage5 = null;
             this.Stage6 = null;
             this.Stage7 = null;
-            PipelineTask = null;
+            if (PipelineTask != null && PipelineTask.IsCompleted)
+            {
+                PipelineTask = null;
+            }
             disposed = true;
         }
 
@@ -695,6 +698,7 @@ namespace RetroScanHD
                 {
                     if (token.IsCancellationRequested)
                     {
+                        unprocessed.Dispose();
                         break;
                     }
                     if (calibrateMode)
@@ -760,6 +764,7 @@ namespace RetroScanHD
                 {
                     if (token.IsCancellationRequested)
                     {
+                        unprocessed.Dispose();
                         break;
                     }
 
@@ -798,6 +803,7 @@ namespace RetroScanHD
                 {
                     if (token.IsCancellationRequested)
                     {
+                        unprocessed.Dispose();
                         break;
                     }
 
@@ -852,6 +858,7 @@ namespace RetroScanHD
                 {
                     if (token.IsCancellationRequested)
                     {
+                        unprocessed.Dispose();
                         break;
                     }
 
@@ -886,6 +893,7 @@ namespace RetroScanHD
                 {
                     if (token.IsCancellationRequested)
                     {
+                        unprocessed.Dispose();
                         break;
                     }
 
@@ -904,7 +912,15 @@ namespace RetroScanHD
                     {
                         if (resized != null) { resized.Dispose(); }
                     }
-                    output.Add(flipped, token);
+                    try
+                    {
+                        output.Add(flipped, token);
+                    }
+                    catch
+                    {
+                        flipped.Dispose();
+                        throw;
+                    }
                 }
             }
             catch (Exception exception)
