@@ -38,11 +38,21 @@ namespace AdvanceUI
 				return;
 
 			UpdateUI();
-			advanceScanner.ProjectorChanged += delegate { UpdateUI(); };
-			advanceScanner.CameraChanged += delegate { UpdateUI(); };
+			advanceScanner.ProjectorChanged += advanceScanner_ProjectorChanged;
+			advanceScanner.CameraChanged += advanceScanner_CameraChanged;
 			EngineHandler.ScannerConnectionChanged += scanner_StatusChanged;
-			Disposed += delegate { EngineHandler.ScannerConnectionChanged -= scanner_StatusChanged; };
+			Disposed += delegate
+			{
+				EngineHandler.ScannerConnectionChanged -= scanner_StatusChanged;
+				if (advanceScanner == null)
+					return;
+				advanceScanner.ProjectorChanged -= advanceScanner_ProjectorChanged;
+				advanceScanner.CameraChanged -= advanceScanner_CameraChanged;
+			};
 		}
+
+		private void advanceScanner_ProjectorChanged(object sender, EventArgs e) { UpdateUI(); }
+		private void advanceScanner_CameraChanged(string type, int camID) { UpdateUI(); }
 
 		private void scanner_StatusChanged(string _scannerID)
 		{

@@ -45,9 +45,9 @@ namespace AdvanceUI
 			comboBoxExposure.ContextMenu = UI.CreateExposureContextMenu(_scannerID);
 
 			UpdateUI();
-			advanceScanner.ProjectorChanged += delegate { UpdateUI(); };
-			advanceScanner.CameraChanged += delegate { UpdateUI(); };
-			advanceScanner.CameraExposureChanged += s => UpdateExposureUI();
+			advanceScanner.ProjectorChanged += advanceScanner_ProjectorChanged;
+			advanceScanner.CameraChanged += advanceScanner_CameraChanged;
+			advanceScanner.CameraExposureChanged += advanceScanner_CameraExposureChanged;
 			EngineHandler.ScannerConnectionChanged += scanner_StatusChanged;
 			EngineHandler.ScannerSettingChanged += OnScannerSettingChanged;
 
@@ -58,7 +58,16 @@ namespace AdvanceUI
 		{
 			EngineHandler.ScannerSettingChanged -= OnScannerSettingChanged;
 			EngineHandler.ScannerConnectionChanged -= scanner_StatusChanged;
+			if (advanceScanner == null)
+				return;
+			advanceScanner.ProjectorChanged -= advanceScanner_ProjectorChanged;
+			advanceScanner.CameraChanged -= advanceScanner_CameraChanged;
+			advanceScanner.CameraExposureChanged -= advanceScanner_CameraExposureChanged;
 		}
+
+		private void advanceScanner_ProjectorChanged(object sender, EventArgs e) { UpdateUI(); }
+		private void advanceScanner_CameraChanged(string type, int camID) { UpdateUI(); }
+		private void advanceScanner_CameraExposureChanged(string camID) { UpdateExposureUI(); }
 
 		private void OnScannerSettingChanged(string _scannerID)
 		{
