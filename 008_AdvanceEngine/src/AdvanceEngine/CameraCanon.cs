@@ -123,8 +123,8 @@ namespace AdvanceEngine
                 try
                 {
                     if (EDSDK.EdsDownloadEvfImage(camera, evfImage) != EDSDK.EDS_ERR_OK) return null;
-                    EDSDK.EdsGetPointer(stream, out pointer);
-                    EDSDK.EdsGetLength(stream, out length);
+                    if (EDSDK.EdsGetPointer(stream, out pointer) != EDSDK.EDS_ERR_OK || pointer == IntPtr.Zero) return null;
+                    if (EDSDK.EdsGetLength(stream, out length) != EDSDK.EDS_ERR_OK) return null;
                     var bytes = new byte[length];
                     Marshal.Copy(pointer, bytes, 0, (int)length);
                     using (var ms = new MemoryStream(bytes))
