@@ -313,19 +313,24 @@ namespace AdvanceEngine
                     proj.setImage(projImg);
                     var worker = new CaptureWorker(this, new[] { projImg }, new Camera[] { cam2 == null ? cam1 : cam1, cam2 });
                     if (!worker.EnterScanMode()) return false;
-                    worker.Scan();
-
-                    var img1 = cam1.GetImages().Cast<Bitmap>().ToList();
-                    if (img1 != null && img1.Count > 0)
-                        retCam1Img = img1[0];
-                    if (cam2 != null)
+                    try
                     {
-                        var img2 = cam2.GetImages().Cast<Bitmap>().ToList();
-                        if (img2 != null && img2.Count > 0)
-                            retCam2Img = img2[0];
-                    }
+                        worker.Scan();
 
-                    worker.LeaveScanMode();
+                        var img1 = cam1.GetImages().Cast<Bitmap>().ToList();
+                        if (img1 != null && img1.Count > 0)
+                            retCam1Img = img1[0];
+                        if (cam2 != null)
+                        {
+                            var img2 = cam2.GetImages().Cast<Bitmap>().ToList();
+                            if (img2 != null && img2.Count > 0)
+                                retCam2Img = img2[0];
+                        }
+                    }
+                    finally
+                    {
+                        worker.LeaveScanMode();
+                    }
                 }
                 catch (Exception ex)
                 {
@@ -837,19 +842,25 @@ namespace AdvanceEngine
         {
             var ret = true;
             if (!scanWorker.EnterScanMode()) return false;
-            Stopwatch scanTimer = new Stopwatch();
-            scanTimer.Start();
-            scanWorker.Scan();
-            scanTimer.Stop();
-            Task.Factory.StartNew(() =>
+            try
             {
-                EngineHandler.CallCaptureCompleted(scannerID);
-            });
-            Report.Info(Messages.CaptureTiming, scanTimer.Elapsed.TotalSeconds.ToString("0.##"));
-            proj.setPattern(Messages.UI_Black);
-            ret &= SaveImages(camera1, scan.ScanImageNamesFullPath[0]);
-            if (camera2 != null) ret &= SaveImages(camera2, scan.ScanImageNamesFullPath[1]);
-            scanWorker.LeaveScanMode();
+                Stopwatch scanTimer = new Stopwatch();
+                scanTimer.Start();
+                scanWorker.Scan();
+                scanTimer.Stop();
+                Task.Factory.StartNew(() =>
+                {
+                    EngineHandler.CallCaptureCompleted(scannerID);
+                });
+                Report.Info(Messages.CaptureTiming, scanTimer.Elapsed.TotalSeconds.ToString("0.##"));
+                proj.setPattern(Messages.UI_Black);
+                ret &= SaveImages(camera1, scan.ScanImageNamesFullPath[0]);
+                if (camera2 != null) ret &= SaveImages(camera2, scan.ScanImageNamesFullPath[1]);
+            }
+            finally
+            {
+                scanWorker.LeaveScanMode();
+            }
             return ret;
         }
 
@@ -869,17 +880,23 @@ namespace AdvanceEngine
             {
                 SetProjectorBrightnessAndShutterSpeed(exposureSteps[i]);
                 if (!scanWorker.EnterScanMode()) return false;
-                scanWorker.Scan();
-                proj.setPattern(Messages.UI_Black);
+                try
+                {
+                    scanWorker.Scan();
+                    proj.setPattern(Messages.UI_Black);
 
-                var images1 = camera1.GetImages().Cast<Bitmap>().ToList();
-                manager1.AddScan(images1);
-                if (texture != null && images1.Count > 1) texture.AddImage(images1[1]);
-                for (var j = 0; j < images1.Count; j++) images1[j].Dispose();
-                var images2 = camera2 == null ? null : camera2.GetImages().Cast<Bitmap>().ToList();
-                if (manager2 != null && images2 != null) manager2.AddScan(images2);
-                if (images2 != null) for (var j = 0; j < images2.Count; j++) images2[j].Dispose();
-                scanWorker.LeaveScanMode();
+                    var images1 = camera1.GetImages().Cast<Bitmap>().ToList();
+                    manager1.AddScan(images1);
+                    if (texture != null && images1.Count > 1) texture.AddImage(images1[1]);
+                    for (var j = 0; j < images1.Count; j++) images1[j].Dispose();
+                    var images2 = camera2 == null ? null : camera2.GetImages().Cast<Bitmap>().ToList();
+                    if (manager2 != null && images2 != null) manager2.AddScan(images2);
+                    if (images2 != null) for (var j = 0; j < images2.Count; j++) images2[j].Dispose();
+                }
+                finally
+                {
+                    scanWorker.LeaveScanMode();
+                }
             }
 
             if (UIHook.abort) return false;
@@ -967,9 +984,16 @@ namespace AdvanceEngine
                 proj.setImage(img);
                 var worker = new CaptureWorker(this, new[] { img }, new Camera[] { camera });
                 if (!worker.EnterScanMode()) return null;
-                worker.Scan();
-                var images = camera.GetImages();
-                worker.LeaveScanMode();
+                List<Image> images;
+                try
+                {
+                    worker.Scan();
+                    images = camera.GetImages();
+                }
+                finally
+                {
+                    worker.LeaveScanMode();
+                }
                 return images == null || images.Count == 0 ? null : images[0];
             }
             catch
@@ -1016,11 +1040,17 @@ namespace AdvanceEngine
                 Image img = ScanImages.generateWhiteImage(proj.size, Settings.Default._Scanning_BinaryImagesHigh);
                 var worker = new CaptureWorker(this, new[] { img }, new Camera[] { camera1, camera2 });
                 if (!worker.EnterScanMode()) return null;
-                worker.Scan();
                 var images = new List<Image>();
-                images.AddRange(camera1.GetImages());
-                images.AddRange(camera2.GetImages());
-                worker.LeaveScanMode();
+                try
+                {
+                    worker.Scan();
+                    images.AddRange(camera1.GetImages());
+                    images.AddRange(camera2.GetImages());
+                }
+                finally
+                {
+                    worker.LeaveScanMode();
+                }
                 return images == null || images.Count == 0 ? null : images;
             }
             catch
