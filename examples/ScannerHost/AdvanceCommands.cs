@@ -58,8 +58,8 @@ namespace ScannerHost
             {
                 using (var f = File.OpenRead(a[0]))
                 using (var info = new MemoryStream())
+                using (var x = new SevenZipExtractor(f))
                 {
-                    var x = new SevenZipExtractor(f);
                     x.ExtractFile("scannerInfo.xml", info);
                     if (!plugin.CanImportScanner(info)) return false;
                     x.ExtractFiles(a[1], x.ArchiveFileNames.ToArray());
