@@ -306,6 +306,10 @@ namespace RetroScan.Tests
                 Assert.False(scanner.HasMarkerExposure());
                 Assert.True(scanner.SetExposure(5000, true));
                 Assert.Equal(200, scanner.GetScanExposure(), 2);
+                // Past the largest exposure the steps end there, also when asked for more.
+                var beyond = System.Threading.Tasks.Task.Run(() => scanner.GetHDRSteps(new AdvanceScanner.AdvanceExposure(1, 200), new AdvanceScanner.AdvanceExposure(1, 10000)));
+                Assert.True(beyond.Wait(10000));
+                Assert.Single(beyond.Result);
 
                 bool hdr;
                 Assert.True(scanner.SetExposure(16, true));
