@@ -254,6 +254,8 @@ namespace RetroScan.Tests
                 int id;
                 Assert.False(AdvanceEngine.Engine.Calibrate("S1"));
                 Assert.True(AdvanceEngine.Engine.CaptureCalibrationImage("S1", out id));
+                Calibrator calibrator;
+                Assert.False(AdvanceEngine.Engine.CalibrateCameraAlignment("S1", out calibrator));   // one view is too few
                 Assert.True(AdvanceEngine.Engine.CaptureCalibrationImage("S1", out id));
                 Assert.Equal(1, id);
                 Report.Log.Clear();
@@ -262,7 +264,6 @@ namespace RetroScan.Tests
                 Assert.True(File.Exists(scanner.calibrationTextureFullName));
                 Assert.Contains(Report.Log, l => l.Contains("Calibration succeeded") && l.Contains("Near depth"));
                 Assert.Contains(Report.Log, l => l.Contains("Texture calibration succeeded"));
-                Calibrator calibrator;
                 Assert.True(AdvanceEngine.Engine.CalibrateCameraAlignment("S1", out calibrator));
                 Assert.True(calibrator.zFar > calibrator.zNear);
 
