@@ -247,6 +247,28 @@ namespace RetroScan.Tests
         }
 
         [Fact]
+        public void BitmapButtonClickedWithTheMouseRaisesOneClickAndItsMouseUp()
+        {
+            OnUi(() =>
+            {
+                using (var form = new Form())
+                {
+                    var button = new RetroScanHD.Controls.BitmapButton { Width = 40, Height = 40 };
+                    form.Controls.Add(button);
+                    form.Show();
+                    int clicks = 0, ups = 0;
+                    button.Click += (s, e) => clicks++;
+                    button.MouseUp += (s, e) => ups++;
+                    var wndProc = typeof(Control).GetMethod("WndProc", BindingFlags.NonPublic | BindingFlags.Instance);
+                    foreach (var message in new[] { 0x201, 0x202 })   // left button down, up at (10, 10)
+                        wndProc.Invoke(button, new object[] { Message.Create(button.Handle, message, new IntPtr(message == 0x201 ? 1 : 0), new IntPtr((10 << 16) | 10)) });
+                    Application.DoEvents();
+                    Assert.Equal(new[] { 1, 1 }, new[] { clicks, ups });
+                }
+            });
+        }
+
+        [Fact]
         public void NewAlbumFormRefusesABlankOrOverLongTitle()
         {
             OnUi(() =>
