@@ -48,13 +48,10 @@ namespace RetroScanHD
         private void RestartAfterStop(object sender, RunWorkerCompletedEventArgs e)
         {
             RunWorkerCompleted -= RestartAfterStop;
-            if (IsBusy)
+            if (!IsBusy) // Another completion handler may have started it already.
             {
-                return; // Started already by another completion handler.
+                Play();
             }
-            stop.Reset();
-            done.Reset();
-            RunWorkerAsync();
         }
 
         /// <summary>Stops current playback or "pause."</summary>

@@ -53,17 +53,10 @@ namespace AdvanceEngine
                 if (!string.IsNullOrEmpty(value) && lookup.ContainsKey(value))
                 {
                     uint uintValue = lookup[value];
-                    if (cameraHandle == IntPtr.Zero)
+                    // With a camera, the value is kept only once the camera has taken it.
+                    if (cameraHandle == IntPtr.Zero || EDSDK.EdsSetPropertyData(cameraHandle, propertyID, 0, 4, uintValue) == 0)
                     {
                         key = uintValue;
-                    }
-
-                    if (cameraHandle != IntPtr.Zero)
-                    {
-                        if (EDSDK.EdsSetPropertyData(cameraHandle, propertyID, 0, 4, uintValue) == 0)
-                        {
-                            key = uintValue;
-                        }
                     }
                 }
             }
