@@ -331,13 +331,10 @@ namespace RetroScanHD
                         {
                             break;
                         }
-                        using (var stream = reader[i])
-                        using (var image = Image.FromStream(stream))
-                        {
-                            bitmap = new Bitmap(image); // Create the bitmap.   
-                            output.Add(bitmap, token); // Place the bitmap in the queue.
-                            bitmap = null;
-                        }
+                        // The frame's stream stays open, as GDI+ reads from it for the bitmap's whole lifetime.
+                        bitmap = (Bitmap)Image.FromStream(reader[i]); // Create the bitmap.   
+                        output.Add(bitmap, token); // Place the bitmap in the queue.
+                        bitmap = null;
                     }
                 }
             }
