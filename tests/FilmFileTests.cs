@@ -46,6 +46,13 @@ namespace RetroScan.Tests
                     Assert.True(pixel.B > 200 && pixel.R < 50);
                 }
                 Assert.Throws<System.InvalidOperationException>(() => film[2]);
+                film[0] = film[1];
+            }
+            // The frame set at an index is stored in the file.
+            using (var film = FilmFile.Read(path))
+            using (var frame = new Bitmap(film[0]))
+            {
+                Assert.True(frame.GetPixel(32, 24).B > 200);
             }
         }
     }

@@ -206,6 +206,17 @@ namespace Common
                 totalRead += bytesRead;
             }
 
+            if (writer == null)
+            {
+                // The file is opened for reading only; it is opened again for writing on the first write.
+                string file = fileStream.Name;
+                reader.Dispose();
+                fileStream = new FileStream(file, FileMode.Open, FileAccess.ReadWrite, FileShare.Read, actualBufferSize);
+                bufferedStream = new BufferedStream(fileStream, 4 * actualBufferSize);
+                reader = new BinaryReader(bufferedStream);
+                writer = new BinaryWriter(bufferedStream);
+            }
+
             // I need to seek on the buffered stream because we are going to write eventually.
             bufferedStream.Seek(position, SeekOrigin.Begin);
 
