@@ -297,6 +297,12 @@ namespace RetroScan.Tests
                 Assert.Equal(33.33, scanner.GetScanExposure(), 2);
                 scanner.IncrementExposure(1);
                 Assert.Equal(50, scanner.GetScanExposure(), 2);
+                // Steps down lower the shutter speed, then the brightness, which stays above zero.
+                for (int i = 0; i < 7; i++) scanner.IncrementExposure(-1);
+                Assert.Equal(16.67, scanner.GetScanExposure(), 2);
+                Assert.Equal(0.2, scanner.gamma, 2);
+                scanner.gamma = 1.0;
+                Assert.True(scanner.SetExposure(50, true));
                 Assert.True(scanner.SetExposureSize(20));
                 Assert.Equal(new[] { 50.0, 66.67, 83.33 }, scanner.GetHDRSteps().Select(e => Math.Round(e.ShutterSpeed, 2)));
                 Assert.False(scanner.HasMarkerExposure());

@@ -1277,7 +1277,12 @@ namespace AdvanceEngine
         {
             if (!IsConnected()) return;
             double amt = nSteps * 0.2;
-            if (gamma < 1.0 - amt) gamma += amt;
+            if (nSteps < 0)
+            {
+                // Lower the shutter speed first, then the brightness, which stays above zero.
+                if (!AdjustShutterSpeed(nSteps) && Math.Round(gamma + amt, 2) > 0.0) gamma += amt;
+            }
+            else if (gamma < 1.0 - amt) gamma += amt;
             else
             {
                 gamma = 1.0;
